@@ -1,0 +1,54 @@
+using lantetra.lib.enums;
+using lantetra.uc.button;
+using SQLite.Net;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace lantetra
+{
+    // === === ===
+    /// <summary>
+    /// Interaction logic for Uc_Main.xaml
+    /// </summary>
+    // === === ===
+    public partial class Uc_Main : System.Windows.Controls.UserControl
+    {        
+        private SQLiteConnection _dbConnection = null;
+
+        public Uc_Main(SQLiteConnection pDbConnection)
+        {
+            _dbConnection = pDbConnection;
+         
+            InitializeComponent();
+
+            ButtonVelrobex buttonEcg = new ButtonEcg();
+            buttonEcg.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(button_ECG_Click));
+            buttonEcg.ToolTip = lantetra.Properties.Resources.ToolTip_ModuleEcg;
+            Grid.SetRow(buttonEcg, 0);
+            Grid.SetColumn(buttonEcg, 0);
+            this.StackPanel_Grid.Children.Add(buttonEcg);
+
+            ButtonVelrobex buttonDali= new ButtonDali360();
+            buttonDali.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(button_DALI360_Click));
+            Grid.SetRow(buttonDali, 0);
+            Grid.SetColumn(buttonDali, 2);
+            this.StackPanel_Grid.Children.Add(buttonDali);
+        }
+
+        private void button_ECG_Click(object sender, EventArgs e)
+        {
+            (this.Parent as MainWindow).Content = new Uc_ModuleMain(_dbConnection, VelrobexModule.MODULE_ECG);
+        }
+
+        private void button_Test_ECG_Click(object sender, EventArgs e)
+        {
+            (this.Parent as MainWindow).Content = new Uc_ModuleMain(_dbConnection, VelrobexModule.MODULE_TEST_ECG);
+        }
+
+        private void button_DALI360_Click(object sender, EventArgs e)
+        {
+            (this.Parent as MainWindow).Content = new Uc_ModuleMain(_dbConnection, VelrobexModule.MODULE_DALI);
+        }
+    }
+}

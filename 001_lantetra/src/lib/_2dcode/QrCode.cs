@@ -1,0 +1,27 @@
+using iTextSharp.text;
+using QRCoder;
+using System.Drawing;
+using Image = iTextSharp.text.Image;
+
+namespace lantetra.lib._2dcode
+{
+    class QrCode : _2Dcode
+    {
+        public override Image generate( string pData )
+        {
+            QRCodeGenerator qrGenerator = new QRCodeGenerator( );
+
+            // Error correction level M is used; longer data gives a denser symbol.
+            QRCodeData qrCodeData = qrGenerator.CreateQrCode( pData , QRCodeGenerator.ECCLevel.M );
+
+            QRCode qrCode = new QRCode( qrCodeData );
+            // 20 pixels per module, so the bitmap size grows with the symbol version.
+            Bitmap qrBitmap = qrCode.GetGraphic( 20 );
+
+            // The bitmap is converted to an iTextSharp image for placing on PDF labels.
+            Image imgQR = Image.GetInstance( qrBitmap, System.Drawing.Imaging.ImageFormat.Bmp );
+
+            return imgQR;
+        }
+    }
+}

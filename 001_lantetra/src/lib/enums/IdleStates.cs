@@ -1,0 +1,8 @@
+namespace lantetra.lib.enums
+{
+    enum IdleStates
+    {
+        NO_IDLE = 0,
+        IDLE
+    }
+}

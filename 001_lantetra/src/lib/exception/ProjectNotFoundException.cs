@@ -1,0 +1,15 @@
+using System;
+
+namespace lantetra.lib.exception
+{
+  /// <summary>
+  /// Carries no message or inner exception; only its type tells callers what failed.
+  /// </summary>
+  class ProjectNotFoundException : Exception
+  {
+    public ProjectNotFoundException() : base()
+    {
+    
+    }
+  }
+}

@@ -1,0 +1,7 @@
+namespace lantetra.lib.interfaces
+{
+    public interface ISaveable
+    {
+        bool save( );
+    }
+}

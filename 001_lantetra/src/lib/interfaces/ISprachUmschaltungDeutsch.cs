@@ -1,0 +1,12 @@
+using lantetra.view;
+
+namespace lantetra.lib.interfaces
+{
+    public interface ISprachUmschaltungDeutsch
+    {
+        /// <summary>
+        /// Sprache auf Deutsch umschalten.
+        /// </summary>
+        void SprachUmschaltungDeutsch( );
+    }
+}

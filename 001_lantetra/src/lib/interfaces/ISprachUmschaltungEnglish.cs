@@ -1,0 +1,12 @@
+using lantetra.view;
+
+namespace lantetra.lib.interfaces
+{
+    public interface ISprachUmschaltungEnglish
+    {
+        /// <summary>
+        /// Sprache auf Englisch umschalten.
+        /// </summary>
+        void SprachUmschaltungEnglish( );
+    }
+}

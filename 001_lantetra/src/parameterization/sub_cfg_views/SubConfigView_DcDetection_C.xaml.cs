@@ -1,0 +1,20 @@
+namespace lantetra.parameterization.sub_cfg_views
+{
+    using lantetra.interfaces;
+    using lantetra.lib.controller;
+
+    internal class SubConfigView_Slider_DcDetection_C : SubConfigView_Slider_DcDetection
+    {
+        public SubConfigView_Slider_DcDetection_C(EcgController pController, byte pMemoryBankNumber, byte pMemoryBankDataOffset, byte pMemoryBankDataLength)
+            : base(pController, pMemoryBankNumber, pMemoryBankDataOffset, pMemoryBankDataLength)
+        { }
+
+        protected override void init()
+        {
+            // The slider is enabled only while bit 0 of the setting at offset 21 is set.
+            this._activateSetting = this._controller.getSetting(3, 21, 1);
+
+            base.init();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace lantetra.parameterization.sub_cfg_views
+{
+    using lantetra.lib.controller;
+
+    internal class SubConfigView_Slider_DcDetection_F : SubConfigView_Slider_DcDetection
+    {
+        public SubConfigView_Slider_DcDetection_F(EcgController pController, byte pMemoryBankNumber, byte pMemoryBankDataOffset, byte pMemoryBankDataLength)
+            : base(pController, pMemoryBankNumber, pMemoryBankDataOffset, pMemoryBankDataLength)
+        { }
+
+        protected override void init()
+        {
+            // The slider is enabled only while bit 0 of the setting at offset 25 is set.
+            this._activateSetting = this._controller.getSetting(3, 25, 1);
+
+            base.init();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace lantetra.parameterization.sub_cfg_views
+{
+    using lantetra.lib.controller;
+    using lantetra.views.sub_cfg_views;
+
+    /// <summary>
+    /// Graph for the Parallel tab. It supplies the Parallel model before the base setup runs.
+    /// </summary>
+    internal class SubConfigView_DimmingMethodGraph_Channel_Parallel : SubConfigView_DimmingMethodGraph
+    {
+        public SubConfigView_DimmingMethodGraph_Channel_Parallel(EcgController pController)
+            : base(pController)
+        {
+        }
+
+        protected override void init()
+        {
+            // The model must be assigned before base.init(), which builds on _model.
+            this._model = new SubConfigView_DimmingMethodGraphModel_Channel_Parallel(this._controller);
+
+            base.init();
+        }
+    }
+}

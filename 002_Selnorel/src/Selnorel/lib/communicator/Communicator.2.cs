@@ -1,0 +1,11 @@
+using System.IO.Ports;
+using _velrobex.lib.enums;
+using Selnorel.lib.interfaces;
+using Selnorel.lib.utils;
+
+namespace Selnorel.lib.communicator {
+    /// <summary>
+    /// Receives the raw bytes as they arrive from the communicator.
+    /// </summary>
+    public delegate void DataReceptionCallback(byte[] receivedData);
+}
