@@ -7,8 +7,8 @@ using Selnorel.lib.interfaces;
 using Selnorel.lib.callback_handler;
 using _exeliqo.lib.core;
 using System.Collections.Concurrent;
-using _exeliqo.lib.def;
-using _exeliqo.lib.protocol;
+using _velrobex.lib.def;
+using _velrobex.lib.protocol;
 using Newtonsoft.Json;
 
 namespace PipesClientTest

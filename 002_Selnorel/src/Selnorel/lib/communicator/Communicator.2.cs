@@ -1,7 +1,6 @@
 using System.IO.Ports;
 using _velrobex.lib.enums;
 using Selnorel.lib.interfaces;
-using Selnorel.lib.utils;
 
 namespace Selnorel.lib.communicator {
     /// <summary>

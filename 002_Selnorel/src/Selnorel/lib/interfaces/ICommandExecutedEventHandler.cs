@@ -1,10 +1,10 @@
-using _velrobex.lib.core;
+using _exeliqo.lib.core;
 
 namespace Selnorel.lib.interfaces {
     /// <summary>
     /// This interface (event) has to be implemented by all potential consumers of the ExecuteCommandEventHandler.
     /// </summary>
-    public delegate void ExecuteCommandEventHandler(Velrobex.EVelrobexCommands pCmd, byte[] pPayload, ICommandExecutedEventHandler pEventHandler);
+    public delegate void ExecuteCommandEventHandler(Exeliqo.EExeliqoCommands pCmd, byte[] pPayload, ICommandExecutedEventHandler pEventHandler);
 
     /// <summary>
     /// This interface (event) has to be implemented by all consumers of the ExecuteCommandEventHandler.
@@ -16,6 +16,6 @@ namespace Selnorel.lib.interfaces {
         /// </summary>
         /// <param name="pCmd">the command executed</param>
         /// <param name="pAnswer">answer payload</param>
-        void commandExecutedEvent(Velrobex.EVelrobexCommands pCmd, byte[] pAnswer);
+        void commandExecutedEvent(Exeliqo.EExeliqoCommands pCmd, byte[] pAnswer);
     }
 }

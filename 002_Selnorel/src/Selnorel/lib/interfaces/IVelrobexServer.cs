@@ -6,7 +6,7 @@ namespace Selnorel.lib.interfaces
     /// <summary>
     /// Logging is assigned through ILogCapable before the server is run.
     /// </summary>
-    interface IVelrobexServer : ILogCapable
+    interface IExeliqoServer : ILogCapable
     {
         /// <summary>
         /// Tells the velrobex server to listen to the dedicated

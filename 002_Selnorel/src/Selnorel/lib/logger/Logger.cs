@@ -15,7 +15,15 @@ namespace Selnorel.lib.logger
         /// <summary>
         /// Callers leave lineNumber out so the compiler fills in the calling line.
         /// </summary>
-        public abstract void log(string txt, [CallerLineNumber] int lineNumber = 0, bool pShowTimestamp = true);
+        public abstract void log(string txt, [CallerLineNumber] int lineNumber = 0, bool drawOnScreen = true);
+
+        /// <summary>
+        /// Coloured form used by the firmware update and file buffer code; the colour is not shown.
+        /// </summary>
+        public void log(string txt, ConsoleColor pColor, bool drawOnScreen = true)
+        {
+            log(txt, 0, drawOnScreen);
+        }
 
         /// <summary>
         /// Writes bytes as "0x0A 0xFF " text on one log line.

@@ -1,8 +1,7 @@
 using System;
 using System.Text;
 using Selnorel.lib.interfaces;
-using _exeliqo.Properties;
-using _exeliqo.lib.def;
+using _velrobex.lib.def;
 
 namespace Selnorel.lib.protocol
 {

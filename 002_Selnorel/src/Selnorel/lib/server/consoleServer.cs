@@ -3,7 +3,7 @@ using System.Threading;
 using static _exeliqo.lib.core.Exeliqo;
 using Selnorel.lib.interfaces;
 using Selnorel.lib.logger;
-using _exeliqo.lib.def;
+using _velrobex.lib.def;
 
 namespace Selnorel.lib.server
 {

@@ -5,9 +5,9 @@ using System.Threading;
 using static _exeliqo.lib.core.Exeliqo;
 using Selnorel.lib.logger;
 using Selnorel.lib.interfaces;
-using _exeliqo.lib.def;
+using _velrobex.lib.def;
 using System.Diagnostics;
-using _exeliqo.lib.protocol;
+using _velrobex.lib.protocol;
 using _exeliqo.Properties;
 using Newtonsoft.Json;
 

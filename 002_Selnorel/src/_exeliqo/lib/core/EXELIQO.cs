@@ -1,16 +1,14 @@
-using _exeliqo.lib.command_manager;
-using _exeliqo.lib.def;
-using _exeliqo.lib.enums;
-using _exeliqo.lib.firmware;
-using _exeliqo.lib.parameter;
+using _velrobex.lib.command_manager;
+using _velrobex.lib.def;
+using _velrobex.lib.enums;
+using _velrobex.lib.firmware;
+using _velrobex.lib.parameter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Selnorel.lib.collections;
 using Selnorel.lib.interfaces;
 using Selnorel.lib.logger;
-using Selnorel.lib.timing_handler;
 using Newtonsoft.Json;
 
 namespace _exeliqo.lib.core

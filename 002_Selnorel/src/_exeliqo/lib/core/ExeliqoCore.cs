@@ -5,12 +5,12 @@ using System.Linq;
 using System.Text;
 
 
-using _exeliqo.lib.command_manager;
-using _exeliqo.lib.def;
-using _exeliqo.lib.enums;
-using _exeliqo.lib.firmware;
-using _exeliqo.lib.firmware_update_protocol;
-using _exeliqo.lib.parameter;
+using _velrobex.lib.command_manager;
+using _velrobex.lib.def;
+using _velrobex.lib.enums;
+using _velrobex.lib.firmware;
+using _velrobex.lib.firmware_update_protocol;
+using _velrobex.lib.parameter;
 
 using Selnorel.lib.logger;
 using Selnorel.lib.callback_handler;

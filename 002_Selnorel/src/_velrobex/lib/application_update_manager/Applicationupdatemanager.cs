@@ -85,10 +85,10 @@ namespace _velrobex.lib.application_update_manager {
         /// </summary>
         private async void RequestCurrentVersion() {
             HttpClient client = new HttpClient();
-            Uri uri = new Uri(_velrobex.Properties.Settings.Default.ReleaseServerAdress);
+            Uri uri = new Uri(_exeliqo.Properties.Settings.Default.ReleaseServerAdress);
 
             // Blocks the task thread for the configured delay before the request.
-            System.Threading.Thread.Sleep(_velrobex.Properties.Settings.Default.WaitBeforeRequestUpdateServer);
+            System.Threading.Thread.Sleep(_exeliqo.Properties.Settings.Default.WaitBeforeRequestUpdateServer);
 
             try {
                 HttpResponseMessage response = await client.GetAsync(uri);

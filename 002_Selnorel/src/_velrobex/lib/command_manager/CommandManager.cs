@@ -13,7 +13,7 @@ using Selnorel.lib.protocol;
 using _velrobex.lib.command;
 using _velrobex.lib.communicator.factory;
 using _velrobex.lib.utilities;
-using _velrobex.lib.watchdog;
+using _exeliqo.lib.watchdog;
 using _exel_t = _velrobex.lib.enums.DaliEdition;
 using _debug = System.Diagnostics.Debug;
 
@@ -25,6 +25,8 @@ namespace _velrobex.lib.command_manager
         private const uint DALI_COMPARE_CMD_TIMEOUT_IN_MS = 1000;
         private const uint CMD_RESPONSE_TIMEOUT_IN_MS = 300;
         private const uint SELECT_MEMORY_BANK_TIMEOUT_IN_MS = 1000;
+        public const byte HED_NUM_MAX_DEVICES = 64;
+        public const byte HED_BROADCAST_ADDRESS = 0xFF;
 
         public struct CommunicatorSetup
         {

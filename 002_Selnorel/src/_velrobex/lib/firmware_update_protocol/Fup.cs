@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 
-using _velrobex.bin.serial_grpb;
 using _velrobex.lib.command_manager;
 using _velrobex.lib.device;
 using _velrobex.lib.utilities;
-using _velrobex.lib.logger;
-using _velrobex.lib.watchdog;
-using _velrobex.lib.event_handler;
+using _exeliqo.lib.watchdog;
 using _velrobex.lib.enums;
 using _velrobex.lib.protocol;
 using System.Timers;

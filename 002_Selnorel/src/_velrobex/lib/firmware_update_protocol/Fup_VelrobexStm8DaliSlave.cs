@@ -1,9 +1,6 @@
-using _velrobex.bin.serial_grpb;
 using _velrobex.lib.command_manager;
 using _velrobex.lib.device;
 using _velrobex.lib.utilities;
-using _velrobex.lib.logger;
-using _velrobex.lib.watchdog;
 using _velrobex.lib.enums;
 using _velrobex.lib.protocol;
 using Selnorel.lib.firmware;

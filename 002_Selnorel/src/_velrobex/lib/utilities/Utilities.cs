@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Text;
 using System.Management;
 
-using _velrobex.lib.threads;
 using _velrobex.lib.parameter;
 using _velrobex.lib.protocol;
-using _velrobex.lib.payloads;
 using _velrobex.lib.enums;
 
 using System.Text.RegularExpressions;
