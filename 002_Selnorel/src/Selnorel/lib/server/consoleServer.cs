@@ -56,9 +56,9 @@ namespace Selnorel.lib.server
             { 
                 Thread.Sleep(100);
                 _logger.log("Please enter a command: ", 50, true);
-                // ReadLine returns null at the end of input. GetBytes then throws, and the loop
-                // has no catch for it.
+                // ReadLine returns null at the end of input: the console stops, the pipe server goes on.
                 string cmd = Console.ReadLine();
+                if (cmd == null) return;
                 byte[] pData = Def.ENCODING.GetBytes(cmd);
                 _protocol.parse(pData);
             }

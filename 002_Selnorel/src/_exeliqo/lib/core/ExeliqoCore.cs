@@ -93,6 +93,7 @@ namespace _exeliqo.lib.core
             registerCommand(EExeliqoCommands.CMD_EXELIQO_UPDATE_FIRMWARE, new CommandCallback(cmdUpdateFirmware));
             registerCommand(EExeliqoCommands.CMD_EXELIQO_IS_ANY_DEVICE_CONNECTED, new CommandCallback(cmdIsAnyDeviceConnected));
             registerCommand(EExeliqoCommands.CMD_EXELIQO_IS_INTERFACE_CONNECTED, new CommandCallback(cmdIsInterfaceConnected));
+            registerCommand(EExeliqoCommands.CMD_EXELIQO_IS_SINGLE_DEVICE_CONNECTED, new CommandCallback(cmdIsSingleDeviceConnected));
             registerCommand(EExeliqoCommands.CMD_EXELIQO_ADDRESSING_IS_RUNNING, new CommandCallback(cmdAddressingIsRunning));
             registerCommand(EExeliqoCommands.CMD_EXELIQO_ADD_DEVICE, new CommandCallback(cmdAddDevice));
             registerCommand(EExeliqoCommands.CMD_EXELIQO_REMOVE_DEVICE, new CommandCallback(cmdRemoveDevice));
@@ -505,10 +506,14 @@ namespace _exeliqo.lib.core
         {
             byte[] answer = null;
 
-            // Unlike the other bus calls, this one requests no access key.
             if ((data != null) && (data.Length > 0))
             {
-                answer = CommandManager.dali_ReadDtr0(data[0]);
+                String key = CommandManager.requestAccess();
+                if (key != null)
+                {
+                    answer = CommandManager.dali_ReadDtr0(data[0], key);
+                    CommandManager.releaseAccess(key);
+                }
             }
 
             delegateCommandAnswer(pEventHandler, EExeliqoCommands.CMD_EXELIQO_QUERY_CONTENT_DTR0, answer);
