@@ -1,5 +1,4 @@
-using _exeliqo.lib.utilities;
-using lantetra.lib.apply_parameter_operation;
+using _velrobex.lib.utilities;
 using lantetra.lib.app_registry;
 using lantetra.lib.console_helper;
 using lantetra.lib.controller;
@@ -8,7 +7,6 @@ using lantetra.lib.cli_option_manager;
 using lantetra.lib.ecg_programmer;
 using lantetra.lib.ecg_dali_baud;
 using lantetra.lib.ecg_label;
-using lantetra.lib.endianness_operation;
 using lantetra.lib.exception;
 using lantetra.lib.factory;
 using lantetra.lib.printer;
@@ -17,10 +15,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows;
-using _exeliqo.lib.enums;
+using _velrobex.lib.enums;
 using Selnorel.lib.logger;
-using _exeliqo.lib.communicator;
-using _exeliqo.lib.parameter;
+using _velrobex.lib.parameter;
 using _exeliqo.lib.core;
 using lantetra.lib.enums;
 using SQLite.Net;
@@ -201,7 +198,8 @@ namespace lantetra
         {
             _controller = new EcgController(
                 this._exeliqo,
-                new SQLiteConnection(new SQLitePlatformGeneric(), _pathDb)
+                new SQLiteConnection(new SQLitePlatformGeneric(), _pathDb),
+                null, null, null, null, null
                 );
         }
 
@@ -429,17 +427,17 @@ namespace lantetra
                 {
                     new Parameter ("port", comPort)
                 };
-                this._exeliqo.setCommunicator(CommunicatorType.SERIAL_COMMUNICATION, parameters);
+                this._exeliqo.setCommunicator(CommunicatorType.SERIAL, parameters);
             }
             else
             {
                 if(comPort == "file")
                 {
                     _logger.log("FILE communicator selected!", 463, true);
-                    this._exeliqo.setCommunicator(CommunicatorType.FILE_COMMUNICATION, null);
+                    this._exeliqo.setCommunicator(CommunicatorType.FILE_STREAM, null);
                 } else
                 {
-                    this._exeliqo.setCommunicator(CommunicatorType.USB_COMMUNICATION, null);
+                    this._exeliqo.setCommunicator(CommunicatorType.SERIAL_AUTO, null);
                 }
             }
         }

@@ -28,9 +28,9 @@ namespace lantetra
 
         private SolidColorBrush _colorError = new SolidColorBrush(Color.FromArgb((byte)255, (byte)255, (byte)51, (byte)51));
         private SolidColorBrush _colorNeutral = new SolidColorBrush(Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255));
-        private ButtonVelrobex _buttonLogin = new ButtonLogin(); 
+        private ButtonExeliqo _buttonLogin = new ButtonLogin(); 
 
-        private ButtonVelrobex _buttonBackend = new ButtonBackend();
+        private ButtonExeliqo _buttonBackend = new ButtonBackend();
 
         private string _currentUsername = String.Empty;
         private string _currentPassword = String.Empty;
@@ -93,7 +93,7 @@ namespace lantetra
             // Set login button
             // === === ===
 
-            _buttonLogin.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(button_Login_Click));
+            _buttonLogin.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(button_Login_Click));
             Grid.SetRow(_buttonLogin, 0);
             Grid.SetColumn(_buttonLogin, 4);
             Grid_Content.Children.Add(_buttonLogin);
@@ -222,7 +222,7 @@ namespace lantetra
                 _adminLoginRequestSent = true;
                 if (!Grid_Parent.Children.Contains(this._buttonBackend))
                 {
-                    _buttonBackend.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(buttonBackendClick));
+                    _buttonBackend.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(buttonBackendClick));
                     Grid.SetRow(_buttonBackend, 1);
                     Grid.SetColumn(_buttonBackend, 2);
                     Grid_Parent.Children.Add(_buttonBackend);

@@ -22,15 +22,15 @@ namespace lantetra
          
             InitializeComponent();
 
-            ButtonVelrobex buttonEcg = new ButtonEcg();
-            buttonEcg.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(button_ECG_Click));
+            ButtonExeliqo buttonEcg = new ButtonEcg();
+            buttonEcg.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(button_ECG_Click));
             buttonEcg.ToolTip = lantetra.Properties.Resources.ToolTip_ModuleEcg;
             Grid.SetRow(buttonEcg, 0);
             Grid.SetColumn(buttonEcg, 0);
             this.StackPanel_Grid.Children.Add(buttonEcg);
 
-            ButtonVelrobex buttonDali= new ButtonDali360();
-            buttonDali.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(button_DALI360_Click));
+            ButtonExeliqo buttonDali= new ButtonDali360();
+            buttonDali.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(button_DALI360_Click));
             Grid.SetRow(buttonDali, 0);
             Grid.SetColumn(buttonDali, 2);
             this.StackPanel_Grid.Children.Add(buttonDali);

@@ -3,7 +3,7 @@ using System.CodeDom.Compiler;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using _velrobex.lib.core;
+using _exeliqo.lib.core;
 using lantetra.lib.enums;
 using SQLite.Net;
 using _velrobex.lib.enums;
@@ -15,7 +15,7 @@ namespace lantetra
     /// </summary>
     public partial class Uc_ModuleMain : UserControl
     {
-        private _velrobex.lib.core.Velrobex _velrobex = new VelrobexCore();
+        private _exeliqo.lib.core.Exeliqo _velrobex = new ExeliqoCore();
         private lantetra.lib.controller.Controller _controller = null;
 
         public Uc_ModuleMain(SQLiteConnection pDbConnection, VelrobexModule pModule)
@@ -29,7 +29,7 @@ namespace lantetra
                 case VelrobexModule.MODULE_TEST_ECG:
                     // The test ECG module uses a simulated link in place of the serial port, so it
                     // runs the ECG screens without hardware.
-                    this._velrobex.setCommunicator(CommunicatorType.SIMULATED, null);
+                    this._velrobex.setCommunicator(CommunicatorType.FILE_STREAM, null);
                     this._controller = new lantetra.lib.controller.EcgController(this._velrobex, pDbConnection, this.cc_header, cc_main, cc_navi, cc_footer, cc_info);
                     break;
                 case VelrobexModule.MODULE_ECG:

@@ -25,7 +25,7 @@ namespace lantetra
         /// One save button is kept for the control's lifetime, so later action changes can reassign
         /// its handler and unlock it after each save.
         /// </summary>
-        private ButtonVelrobex _buttonSave = new ButtonSave();
+        private ButtonExeliqo _buttonSave = new ButtonSave();
         private String    _username       = String.Empty;
         private String    _password       = String.Empty;
         private Boolean     _initialized    = false;
@@ -44,10 +44,10 @@ namespace lantetra
             _controller     = new lantetra.lib.controller.Controller(pDbConnection);
 
             //--> BACKEND
-            ButtonVelrobex buttonBackend = new ButtonBackend();
+            ButtonExeliqo buttonBackend = new ButtonBackend();
 
             buttonBackend.assignButtonClickEventHandler(
-                new ButtonVelrobex.ButtonVelrobexClickEventHandler(this.buttonBackendClick));
+                new ButtonExeliqo.ButtonExeliqoClickEventHandler(this.buttonBackendClick));
 
             // The backend button stays locked in its active colour, marking the current area while
             // still taking clicks that log out.
@@ -63,7 +63,7 @@ namespace lantetra
 
             //--> SAVE
             this._buttonSave.assignButtonClickEventHandler(
-                new ButtonVelrobex.ButtonVelrobexClickEventHandler(this.save));
+                new ButtonExeliqo.ButtonExeliqoClickEventHandler(this.save));
 
             //assign button to position within dock panel
             Grid.SetRow(this._buttonSave, 2);
@@ -234,7 +234,7 @@ namespace lantetra
 
                         // Set save button save user handling.
                         this._buttonSave.assignButtonClickEventHandler(
-                            new ButtonVelrobex.ButtonVelrobexClickEventHandler(this.save));
+                            new ButtonExeliqo.ButtonExeliqoClickEventHandler(this.save));
                         break;
                     case 1:
                     case 2:
@@ -245,7 +245,7 @@ namespace lantetra
 
                         // Set save button save user handling.
                         this._buttonSave.assignButtonClickEventHandler(
-                            new ButtonVelrobex.ButtonVelrobexClickEventHandler(this.save));
+                            new ButtonExeliqo.ButtonExeliqoClickEventHandler(this.save));
                         break;
                     // No item in initActionList carries tag 99, so this branch runs only if such
                     // an item is added elsewhere.

@@ -14,12 +14,12 @@ namespace lantetra.lib._2dcode
             // Error correction level M is used; longer data gives a denser symbol.
             QRCodeData qrCodeData = qrGenerator.CreateQrCode( pData , QRCodeGenerator.ECCLevel.M );
 
-            QRCode qrCode = new QRCode( qrCodeData );
-            // 20 pixels per module, so the bitmap size grows with the symbol version.
-            Bitmap qrBitmap = qrCode.GetGraphic( 20 );
+            PngByteQRCode qrCode = new PngByteQRCode( qrCodeData );
+            // 20 pixels per module, so the PNG size grows with the symbol version.
+            byte[] qrPng = qrCode.GetGraphic( 20 );
 
-            // The bitmap is converted to an iTextSharp image for placing on PDF labels.
-            Image imgQR = Image.GetInstance( qrBitmap, System.Drawing.Imaging.ImageFormat.Bmp );
+            // The PNG is converted to an iTextSharp image for placing on PDF labels.
+            Image imgQR = Image.GetInstance( qrPng );
 
             return imgQR;
         }

@@ -6,27 +6,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using lantetra.uc.button;
-using lantetra.lib.eventargs;
-using lantetra.lib.eventargs.table;
-using lantetra.view;
-using lantetra.lib.db;
 using lantetra.lib.enums;
-using lantetra.lib.property.tolerance;
-using lantetra.lib.property.temperature;
-using lantetra.lib.property.luminaire;
-using lantetra.lib.property.default_schedule;
-using lantetra.lib.property.fix_period;
-using lantetra.lib.property.schedule;
-using lantetra.lib.property.dali;
 using lantetra.lib.def;
-using lantetra.uc.bus_participant;
-using lantetra.uc.interfaces;
 using lantetra.lib.interfaces;
-using lantetra.lib.db.service;
 using SQLite.Net;
 using SQLite.Net.Platform.Generic;
-using lantetra.lib.hardwareNG.setting;
-using lantetra.uc.luminaire;
 
 namespace lantetra.lib.app_registry
 {

@@ -8,7 +8,7 @@ namespace lantetra.lib.button_link
     /// </summary>
     public class ButtonLink
     {
-        private ButtonVelrobex
+        private ButtonExeliqo
             _button = null;
 
         private View
@@ -19,20 +19,20 @@ namespace lantetra.lib.button_link
         ** functions
         ************************************************************************/
 
-        public ButtonLink( ButtonVelrobex pButton )
+        public ButtonLink( ButtonExeliqo pButton )
         {
             _button = pButton;
             // VIEW_EMPTY means the button is not bound to a view.
             _view = View.VIEW_EMPTY; 
         }
 
-        public ButtonLink( ButtonVelrobex pButton, View pView )
+        public ButtonLink( ButtonExeliqo pButton, View pView )
         {
             _button = pButton;
             _view = pView; 
         }
 
-        public ButtonVelrobex Button
+        public ButtonExeliqo Button
         {
             get { return _button; }
         }

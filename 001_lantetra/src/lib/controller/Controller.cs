@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.TextFormatting;
-using _velrobex.file;
-using lantetra.lib.db;
 using lantetra.lib.db_manager;
 using lantetra.lib.enums;
 using lantetra.lib.language;
 using lantetra.lib.project;
 using lantetra.lib.role;
-using lantetra.lib.tools;
 using lantetra.lib.user;
 using SQLite.Net;
 using Debug = System.Diagnostics.Debug;

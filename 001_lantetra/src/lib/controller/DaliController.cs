@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows.Controls;
-using _velrobex.lib.core;
-using lantetra.comp;
+using _exeliqo.lib.core;
 using lantetra.lib.button_link;
 using lantetra.lib.enums;
 using lantetra.lib.interfaces;
 using lantetra.lib.structs;
-using lantetra.lib.tools;
 using lantetra.uc.button;
 using lantetra.uc.content.dali;
 using lantetra.uc.footer;
@@ -31,7 +29,7 @@ namespace lantetra.lib.controller
     {
 
 
-        private Velrobex _velrobex = null;
+        private Exeliqo _velrobex = null;
 
         private ContentControl _header = null;
         private ContentControl _main = null;
@@ -40,7 +38,7 @@ namespace lantetra.lib.controller
         private ContentControl _info = null;
         private ConnectionInfo_t _connectionInfo = new ConnectionInfo_t(false, false, false, false, false, View.VIEW_EMPTY);
         const int THREAD_UPDATE_INTERVAL_IN_MS = 3000;
-        public DaliController(Velrobex pVelrobex, SQLiteConnection pDbConnection, ContentControl pHeader, ContentControl pMain, ContentControl pNavi, ContentControl pFooter, ContentControl pInfo  ) : base(pDbConnection)
+        public DaliController(Exeliqo pVelrobex, SQLiteConnection pDbConnection, ContentControl pHeader, ContentControl pMain, ContentControl pNavi, ContentControl pFooter, ContentControl pInfo  ) : base(pDbConnection)
         {
             
 
@@ -107,7 +105,7 @@ namespace lantetra.lib.controller
 
             // The communicator is cleared only after the update thread has been given time to
             // stop, because thUpdate queries the interface connection.
-            this._velrobex.setCommunicator(CommunicatorType.CommunicatorType_None, null);
+            this._velrobex.setCommunicator(CommunicatorType.NONE, null);
             destructView(this._header);
             destructView(this._footer);
             destructView(this._main);
@@ -191,7 +189,7 @@ namespace lantetra.lib.controller
 
         private static bool _threadIsRunning = false;
 
-         private void updateBreadcrumb(ButtonVelrobex pButton)
+         private void updateBreadcrumb(ButtonExeliqo pButton)
          {
              List<ButtonLink> newButtonLinks =  new List<ButtonLink>();
              newButtonLinks.Add(new ButtonLink(pButton, View.VIEW_EMPTY));
@@ -231,7 +229,7 @@ namespace lantetra.lib.controller
              // A fresh navigation control is built on every call but is only used when the current
              // one has a different type, so the existing navigation normally keeps its state.
              UserControl newNavi = new Uc_Dali_Navi(this);
-             ButtonVelrobex newButton = null;
+             ButtonExeliqo newButton = null;
 
             if (View.VIEW_DALI_ENTRYPAGE == pSymbol)
             {

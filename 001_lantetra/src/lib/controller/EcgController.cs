@@ -13,7 +13,7 @@ using lantetra.lib.interfaces;
 using lantetra.lib.ecg_setting;
 using lantetra.lib.ecg_configuration_group;
 using lantetra.views.grp_cfg_views;
-using _exeliqo.lib.parameter;
+using _velrobex.lib.parameter;
 using _exeliqo.lib.watchdog;
 using lantetra.uc.footer;
 using lantetra.uc.info;
@@ -22,7 +22,7 @@ using lantetra.uc.button;
 using lantetra.uc.content;
 using lantetra.uc.navi;
 using lantetra.uc.content.ecg_newproject;
-using _exeliqo.lib.utilities;
+using _velrobex.lib.utilities;
 using lantetra.lib.registry_manager;
 using lantetra.lib.button_link;
 using lantetra.lib.ecg_setting_option;
@@ -37,8 +37,8 @@ using lantetra.lib.db_manager;
 using lantetra.lib.app_registry;
 using lantetra.Properties;
 using _exeliqo.lib.core;
-using _exeliqo.lib.parameter_manager;
-using _exeliqo.lib.enums;
+using _velrobex.lib.parameter_manager;
+using _velrobex.lib.enums;
 
 namespace lantetra.lib.controller
 {
@@ -523,7 +523,7 @@ namespace lantetra.lib.controller
             raiseUpdateNavigationEvent();
             // A new unique project code is what makes projectCreated true, so an empty project
             // still counts as created.
-            _ecgProject.ProjectCodeEntire = global::_exeliqo.lib.utilities.Utilities.generateUniqueId();
+            _ecgProject.ProjectCodeEntire = global::_velrobex.lib.utilities.Utilities.generateUniqueId();
             _ecgProject.HasUnsavedChanges = false;
         }
 
@@ -1542,7 +1542,7 @@ namespace lantetra.lib.controller
             }
 
             //uninitalize
-            _exeliqo.setCommunicator(CommunicatorType.NoCommunicator, null);
+            _exeliqo.setCommunicator(CommunicatorType.NONE, null);
 
             //destruct content if additional layer is implemented
             destructView(_header);

@@ -1,10 +1,4 @@
-using lantetra.lib.db.service;
 using lantetra.lib.enums;
-using lantetra.lib.devicedata;
-using HardwareInfo.cs.lib.hardware;
-using HardwareInfo.cs.lib.register.module;
-using HardwareInfo.cs.lib.register.controllgear;
-using HardwareInfo.cs.lib.register.bus_participant;
 
 
 namespace lantetra.lib.def

@@ -2,7 +2,7 @@ using lantetra.lib.controller;
 using lantetra.lib.ecg_setting;
 using lantetra.lib.enums;
 
-using _exeliqo.lib.enums;
+using _velrobex.lib.enums;
 
 using System;
 using System.Collections.Generic;
@@ -60,7 +60,7 @@ namespace lantetra.lib.ecg_configuration_write_protocol
             try
             {
                 // On a parse error the 0xFF default is kept.
-                guid = _exeliqo.lib.utilities.Utilities.convertHexStringToByteArray(projectCode);
+                guid = _velrobex.lib.utilities.Utilities.convertHexStringToByteArray(projectCode);
             }
             catch (Exception)
             {

@@ -2,7 +2,7 @@ using lantetra.lib.controller;
 using lantetra.lib.ecg_setting;
 using lantetra.lib.enums;
 
-using _exeliqo.lib.enums;
+using _velrobex.lib.enums;
 
 using System;
 using System.Collections.Generic;
@@ -142,14 +142,14 @@ namespace lantetra.lib.ecg_configuration_write_protocol
             _controller.enableWriteMemory(pAddress);
 
             // write to memory bank
-            writeByteRepeatedly(_memoryBankOffsetChecksum,
+            writeByteRepeatedly(0x36,
                                     pAddress,
                                     (byte)(checksum >> 8 & 0xff),
                                     pDaliEdition,
                                     5,
                                     pProgrammingMode);
 
-            writeByteRepeatedly((byte)(_memoryBankOffsetChecksum + 1),
+            writeByteRepeatedly(0x37,
                                     pAddress,
                                     (byte)(checksum & 0xff),
                                     pDaliEdition,

@@ -5,7 +5,7 @@ using lantetra.lib.exception;
 
 using Selnorel.lib.crc;
 
-using _exeliqo.lib.enums;
+using _velrobex.lib.enums;
 
 using System;
 using System.Collections.Generic;
@@ -64,7 +64,7 @@ namespace lantetra.lib.ecg_configuration_write_protocol
             {
                 // On a parse error the 0xFF default is kept; a short hex string gives a shorter
                 // array.
-                guid = _exeliqo.lib.utilities.Utilities.convertHexStringToByteArray(projectCode);
+                guid = _velrobex.lib.utilities.Utilities.convertHexStringToByteArray(projectCode);
             }
             catch (Exception)
             {

@@ -1,7 +1,7 @@
 using lantetra.lib.controller;
 using lantetra.lib.enums;
 
-using _exeliqo.lib.enums;
+using _velrobex.lib.enums;
 
 using System.Linq;
 
@@ -92,7 +92,7 @@ namespace lantetra.lib.ecg_dali_baud
             _controller.writeDtr0(_memoryBankCommandOffset);
             _controller.enableWriteMemory(255);
             // Writes 1 to the command offset before the data byte is written.
-            _controller.writeMemoryLocation(1, DaliEdition.DALI_2, false);
+            _controller.writeMemoryLocation(1, DaliEdition.DALI_II, false);
 
 
             // 
@@ -103,7 +103,7 @@ namespace lantetra.lib.ecg_dali_baud
             _controller.writeDtr0(_memoryBankDataOffset);
             _controller.enableWriteMemory(255);
             // Takes effect only after the enter write below.
-            _controller.writeMemoryLocation(value, DaliEdition.DALI_2, false);
+            _controller.writeMemoryLocation(value, DaliEdition.DALI_II, false);
 
 
             // 
@@ -113,7 +113,7 @@ namespace lantetra.lib.ecg_dali_baud
             _controller.enableWriteMemory(255);
             // After this the gear uses the new rate, so the tool's own rate is changed right
             // after.
-            _controller.writeMemoryLocation(1, DaliEdition.DALI_2, false);
+            _controller.writeMemoryLocation(1, DaliEdition.DALI_II, false);
 
 
             // 

@@ -7,7 +7,7 @@ using lantetra.lib.project;
 
 using Selnorel.lib.crc;
 
-using _exeliqo.lib.utilities;
+using Utilities = _velrobex.lib.utilities.Utilities;
 
 using System;
 using System.Collections.Generic;
@@ -47,7 +47,7 @@ namespace lantetra.lib.ecg_label
 
 
         // font on the printed label
-        protected Font _font = FontFactory.GetFont("Arial", 4f, Color.BLACK);
+        protected Font _font = FontFactory.GetFont("Arial", 4f, BaseColor.Black);
 
         /// <summary>
         /// Settings listed here are skipped by writeSettings; rebuilt on every encode.

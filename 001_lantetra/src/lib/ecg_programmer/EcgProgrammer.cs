@@ -48,7 +48,7 @@ namespace lantetra.lib.ecg_programmer
                 _controller.raiseNoIdleEvent();
                 Thread.Sleep(100);
 
-                deviceFound = _controller.VelrobexInstance.isAnyDeviceConnected();
+                deviceFound = _controller.ExeliqoInstance.isAnyDeviceConnected();
                 timeout = timeout_timer.ElapsedMilliseconds > 5000;
             }
             while (!timeout && !deviceFound);
@@ -125,7 +125,7 @@ namespace lantetra.lib.ecg_programmer
                     byte[] GTIN = _controller.getEcgProject().Gtin != null ?
                         _controller.getEcgProject().Gtin.ToArray() : null;
 
-                    if (!_controller.VelrobexInstance.identifyDeviceByAddress(pAddress, GTIN))
+                    if (!_controller.ExeliqoInstance.identifyDeviceByAddress(pAddress, GTIN))
                     {
                         throw new InvalidGtinException();
                     }
@@ -193,16 +193,16 @@ namespace lantetra.lib.ecg_programmer
                 do
                 {
                     // Alle ECGs suchen
-                    _controller.VelrobexInstance.eraseShortAddress(0xFF);
-                    _controller.VelrobexInstance.clearDevices();
-                    _controller.VelrobexInstance.addressDevices(1);
+                    _controller.ExeliqoInstance.eraseShortAddress(0xFF);
+                    _controller.ExeliqoInstance.clearDevices();
+                    _controller.ExeliqoInstance.addressDevices(1);
 
                     do
                     {
                         Thread.Sleep(100);
                         _controller.raiseNoIdleEvent();
                     }
-                    while (_controller.VelrobexInstance.isAddressingRunning());
+                    while (_controller.ExeliqoInstance.isAddressingRunning());
 
                     // wir brechen ab
                     // 1. wenn ein ECG validiert ist
@@ -211,7 +211,7 @@ namespace lantetra.lib.ecg_programmer
                     {
                         throw new InvalidGtinException();
                     }
-                    _controller.VelrobexInstance.eraseShortAddress(0xFF);
+                    _controller.ExeliqoInstance.eraseShortAddress(0xFF);
 
                     // Einstellungen und Protokoll holen
                     List<EcgSetting> settings = _controller.getSettings();
@@ -242,7 +242,7 @@ namespace lantetra.lib.ecg_programmer
                     {
                         // Success here means the bus reports no device for a moment within 1 s
                         // after the write, which is taken as the gear resetting.
-                        foundAtLeastOne = !_controller.VelrobexInstance.isAnyDeviceConnected();
+                        foundAtLeastOne = !_controller.ExeliqoInstance.isAnyDeviceConnected();
                         Thread.Sleep(10);
                         timeout = resetWaiter.ElapsedMilliseconds > 1000;
                     }

@@ -1,4 +1,3 @@
-using exeliqo.lib.ecg_setting_option;
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-using lantetra.view;
 
 namespace lantetra.lib.interfaces
 {

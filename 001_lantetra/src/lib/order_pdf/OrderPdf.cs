@@ -11,8 +11,7 @@ using System;
 using System.Collections.Generic;
 using lantetra.lib.exception;
 using System.IO;
-using exeliqo_exception = global::exeliqo.lib.exception;
-using exeliqo_utilities = global::exeliqo.lib.utilities;
+using exeliqo_utilities = global::_velrobex.lib.utilities;
 using lantetra.Properties;
 
 namespace lantetra.lib.order_pdf
@@ -33,7 +32,7 @@ namespace lantetra.lib.order_pdf
     /// flowing content below the logo placed at line 76.
     /// </summary>
     private Document _doc = new Document(PageSize.A4, 40, 40, 100, 40);
-    private Font _font = FontFactory.GetFont("Arial", 12, Color.BLACK);
+    private Font _font = FontFactory.GetFont("Arial", 12, BaseColor.Black);
     private String _password = String.Empty;
     #endregion
 
@@ -115,8 +114,8 @@ namespace lantetra.lib.order_pdf
         // so printGroup shows no lock icons.
         if (_controller.hasFeatureParameterProtection())
         {
-          SortedDictionary<int, byte> _passwordPrint = _controller.getSetting(0x03, 0x0B, 0x08);
-          foreach (byte _character in _passwordPrint.Values)
+          List<byte> _passwordPrint = _controller.getSetting(0x03, 0x0B, 0x08).Values;
+          foreach (byte _character in _passwordPrint)
           {
             char c = (char)_character;
             if (c != 0)
@@ -196,7 +195,7 @@ namespace lantetra.lib.order_pdf
       _group.DefaultCell.Padding = 0;
       _group.HorizontalAlignment = Element.ALIGN_LEFT;
 
-      _groupName = new Paragraph(pGroupName, FontFactory.GetFont("Arial", 12, Font.BOLD, Color.BLACK));
+      _groupName = new Paragraph(pGroupName, FontFactory.GetFont("Arial", 12, Font.BOLD, BaseColor.Black));
       _group.AddCell(_groupName);
 
       _doc.Add(_group);
@@ -235,18 +234,18 @@ namespace lantetra.lib.order_pdf
 
       PdfPCell _innerCell = new PdfPCell();
       _innerCell.UseVariableBorders = true;
-      _innerCell.BorderColor = new Color(27, 155, 20);
+      _innerCell.BorderColor = new BaseColor(27, 155, 20);
       _innerCell.BorderWidth = 2;
       _innerCell.Padding = 10;
 
       Paragraph _text = null;
 
-      _text = new Paragraph("Disclaimer", FontFactory.GetFont("Arial", 10, Font.BOLD, Color.BLACK));
+      _text = new Paragraph("Disclaimer", FontFactory.GetFont("Arial", 10, Font.BOLD, BaseColor.Black));
       _text.SpacingBefore = 3;
       _text.SpacingAfter = 3;
       _innerCell.AddElement(_text);
 
-      Font _font = FontFactory.GetFont("Arial", 10, Font.NORMAL, Color.BLACK);
+      Font _font = FontFactory.GetFont("Arial", 10, Font.NORMAL, BaseColor.Black);
 
       _text = new Paragraph("By sending this PDF file I confirm I have double checked the configuration and the correctness of the contained parameters.");
       _text.SpacingBefore = 3;

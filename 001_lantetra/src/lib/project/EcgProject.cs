@@ -6,7 +6,7 @@ using lantetra.lib.app_registry;
 using lantetra.lib.ecg_setting;
 using lantetra.lib.enums;
 using lantetra.lib.fw_version;
-using _exeliqo.lib.utilities;
+using _velrobex.lib.utilities;
 using Newtonsoft.Json;
 
 namespace lantetra.lib.project

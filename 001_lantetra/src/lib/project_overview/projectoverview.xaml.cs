@@ -2,7 +2,7 @@ using lantetra.lib.controller;
 using lantetra.lib.ecg_configuration_group;
 using lantetra.lib.ecg_setting;
 using lantetra.lib.enums;
-using lantetra.lib.velrobex_def;
+using lantetra.lib.exeliqo_def;
 using lantetra.lib.factory;
 using lantetra.lib.interfaces;
 using lantetra.lib.transformator;
@@ -247,7 +247,7 @@ namespace lantetra.lib.project_overview
             if (_projectOverviewView != null)
             {
                 int fGroupLockStates = 0;
-                var groupLockBitPositions = VelrobexDef.MAP_GROUP_ID_ON_BIT_POS;
+                var groupLockBitPositions = ExeliqoDef.MAP_GROUP_ID_ON_BIT_POS;
 
                 if (_controller.hasFeatureParameterProtection())
                 {

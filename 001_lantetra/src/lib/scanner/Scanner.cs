@@ -96,7 +96,7 @@ namespace lantetra.lib.scanner
                 
                 try
                 {
-                    EcgLabel.fetchEcgInfoFromLabelCode(_scanData, out orderNumber, out firmwareVersion);
+                    EcgLabel.fetchEcgInfoFromLabelCode(_scanData, ref orderNumber, ref firmwareVersion);
 
                     Ecg_t ecg = _controller.getEcgByOrderNumber(orderNumber);
 

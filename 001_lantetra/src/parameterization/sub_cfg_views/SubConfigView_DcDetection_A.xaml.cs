@@ -1,7 +1,6 @@
 namespace lantetra.parameterization.sub_cfg_views
 {
     using lantetra.lib.controller;
-    using velrobex_lib.tools.datastructures;
 
     internal class SubConfigView_Slider_DcDetection_A : SubConfigView_Slider_DcDetection
     {

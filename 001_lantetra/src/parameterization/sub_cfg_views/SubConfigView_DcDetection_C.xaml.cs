@@ -1,6 +1,5 @@
 namespace lantetra.parameterization.sub_cfg_views
 {
-    using lantetra.interfaces;
     using lantetra.lib.controller;
 
     internal class SubConfigView_Slider_DcDetection_C : SubConfigView_Slider_DcDetection

@@ -1,12 +1,10 @@
 namespace lantetra.parameterization.sub_cfg_views
 {
-    using lantetra.interfaces;
     using lantetra.lib;
     using lantetra.lib.controller;
     using lantetra.lib.ecg_setting;
     using lantetra.lib.interfaces;
     using lantetra.views.sub_cfg_views;
-    using velrobex_lib.tools.datastructures;
     using _velrobex.lib.dali;
     using System;
     using System.Diagnostics;

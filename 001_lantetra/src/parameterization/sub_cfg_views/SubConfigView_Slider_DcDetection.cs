@@ -1,11 +1,9 @@
 namespace lantetra.parameterization.sub_cfg_views
 {
-    using lantetra.interfaces;
     using lantetra.lib.controller;
     using lantetra.lib.ecg_setting;
     using lantetra.lib.enums;
     using lantetra.lib.interfaces;
-    using velrobex_lib.tools.datastructures;
     using System.Windows;
     using System.Windows.Controls;
 

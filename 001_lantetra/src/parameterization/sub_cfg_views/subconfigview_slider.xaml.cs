@@ -9,7 +9,6 @@ using lantetra.lib.ecg_setting;
 using lantetra.lib.enums;
 using lantetra.lib.factory;
 using lantetra.lib.interfaces;
-using lantetra.lib.configuration;
 
 namespace lantetra.parameterization.sub_cfg_views
 {

@@ -1,18 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using lantetra.uc.textbox;
 using lantetra.uc.button;
-using lantetra.uc.label;
-using lantetra.lib.user_management;
-using lantetra.lib.hash;
-using lantetra.lib.log;
 using lantetra.lib.app_registry;
-using lantetra.uc.pages.UcUeberschrift_20;
-using lantetra.uc.breadcrumbs;
 using lantetra.lib.enums;
 using lantetra.lib.button_link;
-using lantetra.lib.eventargs.table;
-using lantetra.uc.pages.UcEntryPage;
 
 
 #region

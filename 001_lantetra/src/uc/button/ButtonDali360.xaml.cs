@@ -5,7 +5,7 @@ namespace lantetra.uc.button {
     /// <summary>
     /// ButtonDali360.xaml 的互動邏輯
     /// </summary>
-    internal class ButtonDali360 : ButtonVelrobex {
+    internal class ButtonDali360 : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>
@@ -31,8 +31,8 @@ namespace lantetra.uc.button {
             _colorBackgroundActive = new System.Windows.Media.SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
             // Three-unit bottom border only, in the red accent. ButtonTestEcg uses the same layout
             // with white.
-            Button_Velrobex.BorderBrush = new System.Windows.Media.SolidColorBrush(Color.FromArgb(255, 255, 51, 51));
-            Button_Velrobex.BorderThickness = new Thickness(0, 0, 0, 3);
+            Button_Exeliqo.BorderBrush = new System.Windows.Media.SolidColorBrush(Color.FromArgb(255, 255, 51, 51));
+            Button_Exeliqo.BorderThickness = new Thickness(0, 0, 0, 3);
             base.init();
         }
         #endregion

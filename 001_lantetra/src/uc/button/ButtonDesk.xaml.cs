@@ -2,7 +2,7 @@ namespace lantetra.uc.button {
     /// <summary>
     /// ButtonDesk.xaml 的互動邏輯
     /// </summary>
-    internal class ButtonDesk : ButtonVelrobex {
+    internal class ButtonDesk : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>

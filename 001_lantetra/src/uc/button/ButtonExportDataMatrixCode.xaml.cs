@@ -11,7 +11,7 @@ namespace lantetra.uc.button {
         /// Derives from HelperButtonPopUp, so it gets the pop-up behaviour of that base.
         /// </summary>
         public ButtonExportDataMatrixCode() {
-            TextBlock_ButtonName.Text = Resources.Button_ExportDataMatrixCode;
+            TextBlock_ButtonName.Text = lantetra.Properties.Resources.Button_ExportDataMatrixCode;
             // Each small addPath piece adds one block of the matrix pattern.
             addPath("F1 M 23.129,2573.477 L 23.129,2571.477 L 25.129,2571.477 L 25.129,2569.477 L 21.129,2569.477 L 21.129,2573.477 L 23.129,2573.477 Z");
             addPath("F1 M 23.222,2574.307 L 24.910,2574.307 L 24.910,2572.619 L 23.222,2572.619 L 23.222,2574.307 Z");

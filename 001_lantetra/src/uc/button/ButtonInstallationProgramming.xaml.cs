@@ -4,14 +4,14 @@ namespace lantetra.uc.button {
     /// <summary>
     /// Klasse einer Interaktionslogik für ButtonInstallationProgramming.xaml
     /// </summary>
-    internal class ButtonInstallationProgramming : ButtonVelrobex {
+    internal class ButtonInstallationProgramming : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>
         /// The icon repeats the first square; it appears in both the first and the second path.
         /// </summary>
         public ButtonInstallationProgramming() {
-            TextBlock_ButtonName.Text = Resources.Button_InstallationProgramming;
+            TextBlock_ButtonName.Text = lantetra.Properties.Resources.Button_InstallationProgramming;
             // The square is drawn twice on purpose. Nonzero fill shows the overlap as one square,
             // so removing either copy leaves the look unchanged.
             addPath("F1 M 21.868,448.517 L 29.029,448.517 L 29.029,455.632 L 21.868,455.632 L 21.868,448.517 Z");

@@ -4,14 +4,14 @@ namespace lantetra.uc.button {
     /// <summary>
     /// Logika interakcji dla klasy ButtonOptions.xaml
     /// </summary>
-    internal class ButtonOptions : ButtonVelrobex {
+    internal class ButtonOptions : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>
         /// The icon is a gear plus its centre circle, drawn as one path.
         /// </summary>
         public ButtonOptions() {
-            TextBlock_ButtonName.Text = Resources.Button_Options;
+            TextBlock_ButtonName.Text = lantetra.Properties.Resources.Button_Options;
             // Neither the circle nor the toothed outline ends with Z. Filling closes them
             // implicitly, but a stroke would leave the last edge open. Under nonzero fill the hole
             // shows only if the circle winds opposite to the outline.

@@ -2,7 +2,7 @@ namespace lantetra.uc.button {
     /// <summary>
     /// ButtonScanDali.xaml 的互動邏輯
     /// </summary>
-    internal class ButtonScanDali : ButtonVelrobex {
+    internal class ButtonScanDali : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>

@@ -4,7 +4,7 @@ namespace lantetra.uc.button {
     /// <summary>
     /// Klasse einer Interaktionslogik für ButtonSingleProgramming.xaml
     /// </summary>
-    internal class ButtonSingleProgramming : ButtonVelrobex {
+    internal class ButtonSingleProgramming : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>
@@ -12,7 +12,7 @@ namespace lantetra.uc.button {
         /// cell of the others.
         /// </summary>
         public ButtonSingleProgramming() {
-            TextBlock_ButtonName.Text = Resources.Button_SingleProgramming;
+            TextBlock_ButtonName.Text = lantetra.Properties.Resources.Button_SingleProgramming;
             addPath("F1 M 21.868,448.517 L 29.029,448.517 L 29.029,455.632 L 21.868,455.632 L 21.868,448.517 Z");
         }
 

@@ -5,7 +5,7 @@ namespace lantetra.uc.button {
     /// <summary>
     /// Logika interakcji dla klasy ButtonTestEcg.xaml
     /// </summary>
-    internal class ButtonTestEcg : ButtonVelrobex {
+    internal class ButtonTestEcg : ButtonExeliqo {
         #region Construction and Initialization
         /// <summary>
         /// Four bars make up the icon, with a gap between them. The shape is all straight lines, so
@@ -32,8 +32,8 @@ namespace lantetra.uc.button {
             _colorBackgroundActive = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 0, 0, 0));
             // The white border is a shared frozen brush from Brushes.White, unlike the new brushes
             // made elsewhere.
-            Button_Velrobex.BorderBrush = Brushes.White;
-            Button_Velrobex.BorderThickness = new Thickness(0, 0, 0, 3);
+            Button_Exeliqo.BorderBrush = Brushes.White;
+            Button_Exeliqo.BorderThickness = new Thickness(0, 0, 0, 3);
             // Must come last so the base applies the values set above.
             base.init();
         }

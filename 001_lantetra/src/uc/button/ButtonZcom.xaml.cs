@@ -4,14 +4,14 @@ namespace lantetra.uc.button {
     /// <summary>
     /// Logika interakcji dla klasy ButtonZcom.xaml
     /// </summary>
-    internal class ButtonZcom : ButtonVelrobex {
+    internal class ButtonZcom : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>
         /// The label comes from resources, so it follows the UI language.
         /// </summary>
         public ButtonZcom() {
-            TextBlock_ButtonName.Text = Resources.Button_Zcom;
+            TextBlock_ButtonName.Text = lantetra.Properties.Resources.Button_Zcom;
             // Each addPath call adds one circle as a separate figure. The eight calls together
             // form the icon, so removing one drops a dot rather than reshaping the rest.
             addPath("F1 M 22.463, 1799.754 C 23.833, 1799.754 24.944, 1798.643 24.944, 1797.272 C 24.944, 1795.901 23.833, 1794.791 22.463, 1794.791 C 21.092, 1794.791 19.981, 1795.901 19.981, 1797.272 C 19.981, 1798.643 21.092, 1799.754 22.463, 1799.754 Z");

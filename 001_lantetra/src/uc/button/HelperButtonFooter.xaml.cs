@@ -3,7 +3,7 @@ namespace lantetra.uc.button {
     /// <summary>
     /// Klasse einer Interaktionslogik für HelperButtonFooter.xaml
     /// </summary>
-    internal class HelperButtonFooter : ButtonVelrobex {
+    internal class HelperButtonFooter : ButtonExeliqo {
 
         #region Construction and Initialization
         /// <summary>

@@ -11,7 +11,7 @@ using lantetra.lib.interfaces;
 using System.Windows.Controls.Primitives;
 using lantetra.lib.registry_manager;
 using lantetra.uc.button;
-using _exeliqo.lib.utilities;
+using _velrobex.lib.utilities;
 using lantetra.lib.project;
 
 namespace lantetra.uc.content

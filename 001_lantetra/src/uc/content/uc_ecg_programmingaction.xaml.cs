@@ -6,8 +6,6 @@ namespace lantetra.uc.content {
     using lantetra.lib.exception;
     using lantetra.lib.grid_manager;
     using lantetra.lib.interfaces;
-    using lantetra.lib.item;
-    using lantetra.lib.reference;
     using lantetra.uc.button;
     using lantetra.Properties;
     using System;
@@ -24,17 +22,9 @@ namespace lantetra.uc.content {
     /// <summary>
     /// Interaction logic for Uc_Ecg_ProgrammingAction.xaml
     /// </summary>
-    public partial class Uc_Ecg_ProgrammingAction : System.Windows.Controls.UserControl, IDestructable, System.Windows.Markup.IComponentConnector {
+    public partial class Uc_Ecg_ProgrammingAction : System.Windows.Controls.UserControl, IDestructable {
         private static lantetra.Properties.Settings _settings = lantetra.Properties.Settings.Default;
         private const UInt32 TIMEOUT_SCANNING_IS_RUNNING_IN_MS = 5000;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal System.Windows.Controls.Grid Grid_ProgrammingAction;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal System.Windows.Controls.TextBox TextBox_ScanResult;
-
-        private bool _contentLoaded;
-
         protected EcgController _controller = null;
 
         protected SolidColorBrush _colorInactive = new SolidColorBrush(Color.FromArgb(_settings.ColorInactive.A, _settings.ColorInactive.R, _settings.ColorInactive.G, _settings.ColorInactive.B));
@@ -43,9 +33,9 @@ namespace lantetra.uc.content {
         protected SolidColorBrush _colorError = new SolidColorBrush(Color.FromArgb(_settings.ColorError.A, _settings.ColorError.R, _settings.ColorError.G, _settings.ColorError.B));
         protected SolidColorBrush _colorYellow = new SolidColorBrush(Color.FromArgb(_settings.ColorYellow.A, _settings.ColorYellow.R, _settings.ColorYellow.G, _settings.ColorYellow.B));
 
-        protected ButtonVelrobex _buttonRead = new ButtonRead();
-        protected ButtonVelrobex _buttonWrite = new ButtonWrite();
-        protected ButtonVelrobex _buttonVerify = new ButtonVerify();
+        protected ButtonExeliqo _buttonRead = new ButtonRead();
+        protected ButtonExeliqo _buttonWrite = new ButtonWrite();
+        protected ButtonExeliqo _buttonVerify = new ButtonVerify();
 
         protected string _scanData = String.Empty;
         protected EcgProgrammer _programmer = null;
@@ -244,7 +234,7 @@ namespace lantetra.uc.content {
             myThread.Start();
         }
 
-        protected void terminateProgrammingAction(ButtonVelrobex pButton) {
+        protected void terminateProgrammingAction(ButtonExeliqo pButton) {
             if (pButton != null) {
                 //dispatch: notify button of ending click event
                 this.Dispatcher.BeginInvoke(new dispatcherCallback(pButton.notifyButtonClickEventHandled));
@@ -261,7 +251,7 @@ namespace lantetra.uc.content {
             Int32 myLowCount = 0;
             Boolean myIsConnected = true;
             do {
-                myIsConnected = this._controller.VelrobexInstance.isAnyDeviceConnected();
+                myIsConnected = this._controller.ExeliqoInstance.isAnyDeviceConnected();
                 if (!myIsConnected) {
                     myLowCount++;
                 }
@@ -278,7 +268,7 @@ namespace lantetra.uc.content {
             Int32 myHighCount = 0;
             Boolean myIsConnected = true;
             do {
-                myIsConnected = this._controller.VelrobexInstance.isAnyDeviceConnected();
+                myIsConnected = this._controller.ExeliqoInstance.isAnyDeviceConnected();
                 if (myIsConnected) {
                     myHighCount++;
                 }
@@ -375,7 +365,7 @@ namespace lantetra.uc.content {
         #endregion
 
         #region helpers
-        protected void clearButtonTooltip(ButtonVelrobex pButton) {
+        protected void clearButtonTooltip(ButtonExeliqo pButton) {
             ToolTip myToolTip = new ToolTip { Visibility = System.Windows.Visibility.Hidden };
             pButton.ToolTip = myToolTip;
         }
@@ -387,42 +377,5 @@ namespace lantetra.uc.content {
             _scanData = String.Empty;
         }
         #endregion
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (this._contentLoaded) {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/VELROBEX;component/uc/content/ecg/uc_ecg_programmingaction.xaml", System.UriKind.Relative);
-
-#line 1 "..\..\..\uc\content\ecg\uc_ecg_programmingaction.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-
-#line default
-#line hidden
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        [SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
-        [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-        [SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId) {
-                case 1:
-                    this.Grid_ProgrammingAction = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 2:
-                    this.TextBox_ScanResult = ((System.Windows.Controls.TextBox)(target));
-                    return;
-            }
-            this._contentLoaded = true;
-        }
     }
 }

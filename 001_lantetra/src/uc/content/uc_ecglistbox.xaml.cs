@@ -14,12 +14,7 @@ namespace lantetra.uc.content {
     /// <summary>
     /// Interaction logic for Uc_EcgListBox.xaml
     /// </summary>
-    public partial class Uc_EcgListBox : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
-        
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal System.Windows.Controls.ListBox ListBox_ScanDeviceResult;
-        
-        private bool _contentLoaded;
+    public partial class Uc_EcgListBox : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged {
         
         private static lantetra.Properties.Settings _settings = lantetra.Properties.Settings.Default;
         
@@ -103,10 +98,10 @@ namespace lantetra.uc.content {
                                 System.Threading.Thread.Sleep(500);
                             }
 
-                            this._controller.VelrobexInstance.dapc(myButtonScanData, 0xFE);
+                            this._controller.ExeliqoInstance.dapc(myButtonScanData, 0xFE);
                             myReadRetryCount++;
                         }
-                        while (!this._controller.VelrobexInstance.queryLampPowerOn(myButtonScanData) && myReadRetryCount < 5);
+                        while (!this._controller.ExeliqoInstance.queryLampPowerOn(myButtonScanData) && myReadRetryCount < 5);
                     }
                     else {
                         myReadRetryCount = 0;
@@ -115,69 +110,14 @@ namespace lantetra.uc.content {
                                 System.Threading.Thread.Sleep(500);
                             }
 
-                            this._controller.VelrobexInstance.daliOff(myButtonScanData);
+                            this._controller.ExeliqoInstance.daliOff(myButtonScanData);
                             myReadRetryCount++;
                         }
-                        while (this._controller.VelrobexInstance.queryLampPowerOn(myButtonScanData) && myReadRetryCount < 5);
+                        while (this._controller.ExeliqoInstance.queryLampPowerOn(myButtonScanData) && myReadRetryCount < 5);
                     }
                 }
             }
         }
         #endregion
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (this._contentLoaded) {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/VELROBEX;component/uc/content/ecg/uc_ecglistbox.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\uc\content\ecg\uc_ecglistbox.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 2:
-            this.ListBox_ScanDeviceResult = ((System.Windows.Controls.ListBox)(target));
-            return;
-            }
-            this._contentLoaded = true;
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            
-            #line 21 "..\..\..\uc\content\ecg\uc_ecglistbox.xaml"
-            ((System.Windows.Controls.RadioButton)(target)).Click += new System.Windows.RoutedEventHandler(this.ButtonDirectArcPower_ClickEventHandler);
-            
-            #line default
-            #line hidden
-            break;
-            }
-        }
     }
 }

@@ -34,22 +34,22 @@ namespace lantetra.uc.footer
             if (userLevel == lantetra.lib.enums.UserLevel.PRODUCTION)
             {
                 // Production users go back to the login screen.
-                lantetra.uc.button.ButtonVelrobex buttonHome = new lantetra.uc.button.ButtonHome();
-                buttonHome.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(button_Home_Click_ToLogin));
+                lantetra.uc.button.ButtonExeliqo buttonHome = new lantetra.uc.button.ButtonHome();
+                buttonHome.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(button_Home_Click_ToLogin));
                 System.Windows.Controls.Grid.SetRow(buttonHome, 0);
                 System.Windows.Controls.Grid.SetColumn(buttonHome, 0);
                 Grid_Footer.Children.Add(buttonHome);
             }
             else
             {
-                lantetra.uc.button.ButtonVelrobex buttonHome = new lantetra.uc.button.ButtonHome();
-                buttonHome.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(button_Home_Click));
+                lantetra.uc.button.ButtonExeliqo buttonHome = new lantetra.uc.button.ButtonHome();
+                buttonHome.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(button_Home_Click));
                 System.Windows.Controls.Grid.SetRow(buttonHome, 0);
                 System.Windows.Controls.Grid.SetColumn(buttonHome, 0);
                 Grid_Footer.Children.Add(buttonHome);
 
                 // Save button opens the save options popup.
-                lantetra.uc.button.ButtonVelrobex buttonSave = new lantetra.uc.button.ButtonSave();
+                lantetra.uc.button.ButtonExeliqo buttonSave = new lantetra.uc.button.ButtonSave();
                 // The popup toggles on MouseEnter rather than on a click, so hovering opens it.
                 // StaysOpen="False" closes it again on the next click outside.
                 buttonSave.MouseEnter += buttonSaveClickEventHandler;
@@ -61,22 +61,22 @@ namespace lantetra.uc.footer
                 System.Windows.Controls.Grid.SetColumn(buttonSave, 10);
                 Grid_Footer.Children.Add(buttonSave);
 
-                lantetra.uc.button.ButtonVelrobex buttonSaveProject = new lantetra.uc.button.ButtonSaveProject();
-                buttonSaveProject.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(Button_Save_Click));
+                lantetra.uc.button.ButtonExeliqo buttonSaveProject = new lantetra.uc.button.ButtonSaveProject();
+                buttonSaveProject.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(Button_Save_Click));
                 System.Windows.Controls.Grid.SetRow(buttonSaveProject, 0);
                 System.Windows.Controls.Grid.SetColumn(buttonSaveProject, 0);
                 Grid_Save.Children.Add(buttonSaveProject);
 
-                lantetra.uc.button.ButtonVelrobex buttonSaveProjectAs = new lantetra.uc.button.ButtonSaveProjectAs();
-                buttonSaveProjectAs.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(Button_Save_As_Click));
+                lantetra.uc.button.ButtonExeliqo buttonSaveProjectAs = new lantetra.uc.button.ButtonSaveProjectAs();
+                buttonSaveProjectAs.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(Button_Save_As_Click));
                 System.Windows.Controls.Grid.SetRow(buttonSaveProjectAs, 0);
                 System.Windows.Controls.Grid.SetColumn(buttonSaveProjectAs, 1);
                 Grid_Save.Children.Add(buttonSaveProjectAs);
             }
 
             // Help button is always available.
-            lantetra.uc.button.ButtonVelrobex buttonHelp = new lantetra.uc.button.ButtonHelp();
-            buttonHelp.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(buttonHelpClickEventHandler));
+            lantetra.uc.button.ButtonExeliqo buttonHelp = new lantetra.uc.button.ButtonHelp();
+            buttonHelp.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(buttonHelpClickEventHandler));
             System.Windows.Controls.Grid.SetRow(buttonHelp, 0);
             System.Windows.Controls.Grid.SetColumn(buttonHelp, 0);
             Grid_ControlsRight.Children.Add(buttonHelp);
@@ -104,9 +104,9 @@ namespace lantetra.uc.footer
 
         private void button_Home_Click(object sender, EventArgs e)
         {
-            if (sender is uc.button.ButtonVelrobex)
+            if (sender is uc.button.ButtonExeliqo)
             {
-                var buttonSender = (sender as uc.button.ButtonVelrobex);
+                var buttonSender = (sender as uc.button.ButtonExeliqo);
                 buttonSender.unlockButtonState();
 
                 if (doLoadHomeWindow())
@@ -134,9 +134,9 @@ namespace lantetra.uc.footer
         /// </summary>
         private void button_Home_Click_ToLogin(object sender, EventArgs e)
         {
-            if (sender is uc.button.ButtonVelrobex)
+            if (sender is uc.button.ButtonExeliqo)
             {
-                var buttonSender = (sender as uc.button.ButtonVelrobex);
+                var buttonSender = (sender as uc.button.ButtonExeliqo);
                 buttonSender.unlockButtonState();
 
                 // Clean up ECG board controller.
@@ -184,7 +184,7 @@ namespace lantetra.uc.footer
 
         private void buttonSaveClickEventHandler(object sender, EventArgs e)
         {
-            if (sender is lantetra.uc.button.ButtonVelrobex)
+            if (sender is lantetra.uc.button.ButtonExeliqo)
             {
                 TooltipPopupSave.IsOpen = !TooltipPopupSave.IsOpen;
             }
@@ -192,9 +192,9 @@ namespace lantetra.uc.footer
 
         private void Button_Save_Click(object sender, EventArgs e)
         {
-            if (sender is lantetra.uc.button.ButtonVelrobex)
+            if (sender is lantetra.uc.button.ButtonExeliqo)
             {
-                var buttonSender = (sender as lantetra.uc.button.ButtonVelrobex);
+                var buttonSender = (sender as lantetra.uc.button.ButtonExeliqo);
 
                 // A project that was never saved goes through save-as. The same sender is
                 // forwarded, so save-as unlocks the button.
@@ -213,9 +213,9 @@ namespace lantetra.uc.footer
 
         private void Button_Save_As_Click(object sender, EventArgs e)
         {
-            if (sender is lantetra.uc.button.ButtonVelrobex)
+            if (sender is lantetra.uc.button.ButtonExeliqo)
             {
-                var buttonSender = (sender as lantetra.uc.button.ButtonVelrobex);
+                var buttonSender = (sender as lantetra.uc.button.ButtonExeliqo);
 
                 _controller.saveProjectDialog();
                 buttonSender.unlockButtonState();
@@ -231,7 +231,7 @@ namespace lantetra.uc.footer
             {
                 System.Windows.UIElement uiObject = tmp[i];
 
-                if ((uiObject is lantetra.uc.button.ButtonVelrobex) && ((uiObject is lantetra.uc.button.ButtonHelp) == false))
+                if ((uiObject is lantetra.uc.button.ButtonExeliqo) && ((uiObject is lantetra.uc.button.ButtonHelp) == false))
                 {
                     pGrid.Children.Remove(uiObject);
                 }
@@ -260,7 +260,7 @@ namespace lantetra.uc.footer
                     if (pInfo.IsAnyDeviceConnected && pInfo.EcgSelected && pInfo.CurrentView == lib.enums.View.VIEW_ECG_CFG)
                     {
                         // Insert button for interface connection test...
-                        _buttonLiveTest.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(buttonLiveTestClickEventHandler));
+                        _buttonLiveTest.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(buttonLiveTestClickEventHandler));
                         System.Windows.Controls.Grid.SetRow(_buttonLiveTest, 0);
                         System.Windows.Controls.Grid.SetColumn(_buttonLiveTest, 0);
                         Grid_FooterContent.Children.Add(_buttonLiveTest);
@@ -280,7 +280,7 @@ namespace lantetra.uc.footer
                     // Fill footer with export buttons.
                     if (_firmwareSelected)
                     {
-                        lantetra.uc.button.ButtonVelrobex buttonExport = new lantetra.uc.button.ButtonExport();
+                        lantetra.uc.button.ButtonExeliqo buttonExport = new lantetra.uc.button.ButtonExport();
                         // As with save, hovering toggles the export popup. The button is switched
                         // off so it acts only as a popup opener.
                         buttonExport.MouseEnter += buttonExportClickEventHandler;
@@ -292,14 +292,14 @@ namespace lantetra.uc.footer
                         System.Windows.Controls.Grid.SetColumnSpan(buttonExport, 1);
                         Grid_ControlsRight.Children.Add(buttonExport);
 
-                        lantetra.uc.button.ButtonVelrobex buttonExportEcgLabel = new lantetra.uc.button.ButtonExportDataMatrixCode();
-                        buttonExportEcgLabel.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(buttonExportEcgLabelClickEventHandler));
+                        lantetra.uc.button.ButtonExeliqo buttonExportEcgLabel = new lantetra.uc.button.ButtonExportDataMatrixCode();
+                        buttonExportEcgLabel.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(buttonExportEcgLabelClickEventHandler));
                         System.Windows.Controls.Grid.SetRow(buttonExportEcgLabel, 0);
                         System.Windows.Controls.Grid.SetColumn(buttonExportEcgLabel, 0);
                         Grid_Export.Children.Add(buttonExportEcgLabel);
 
-                        lantetra.uc.button.ButtonVelrobex buttonExportOrderPdf = new lantetra.uc.button.ButtonExportPdf();
-                        buttonExportOrderPdf.assignButtonClickEventHandler(new lantetra.uc.button.ButtonVelrobex.ButtonVelrobexClickEventHandler(buttonExportOrderPdfClickEventHandler));
+                        lantetra.uc.button.ButtonExeliqo buttonExportOrderPdf = new lantetra.uc.button.ButtonExportPdf();
+                        buttonExportOrderPdf.assignButtonClickEventHandler(new lantetra.uc.button.ButtonExeliqo.ButtonExeliqoClickEventHandler(buttonExportOrderPdfClickEventHandler));
                         System.Windows.Controls.Grid.SetRow(buttonExportOrderPdf, 0);
                         System.Windows.Controls.Grid.SetColumn(buttonExportOrderPdf, 1);
                         Grid_Export.Children.Add(buttonExportOrderPdf);
@@ -311,9 +311,9 @@ namespace lantetra.uc.footer
         private void unlockButton(object sender)
         {
             // If a button is clicked, then unlock it so that give visible feedback that is is been actioned (clicked).
-            if (sender is uc.button.ButtonVelrobex)
+            if (sender is uc.button.ButtonExeliqo)
             {
-                (sender as uc.button.ButtonVelrobex).unlockButtonState();
+                (sender as uc.button.ButtonExeliqo).unlockButtonState();
             }
         }
         #endregion
@@ -346,7 +346,7 @@ namespace lantetra.uc.footer
         /// refer to it, and init removes and re-adds it to Grid_FooterContent when the view
         /// changes.
         /// </summary>
-        private lantetra.uc.button.ButtonVelrobex _buttonLiveTest = new lantetra.uc.button.ButtonLiveTest();
+        private lantetra.uc.button.ButtonExeliqo _buttonLiveTest = new lantetra.uc.button.ButtonLiveTest();
 
         private void buttonLiveTestClickEventHandler(object sender, EventArgs e)
         {

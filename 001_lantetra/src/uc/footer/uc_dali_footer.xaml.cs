@@ -49,8 +49,8 @@ namespace lantetra.uc.footer
 
             // The home button goes in the Auto-width first column of the outer grid, left of the
             // status light.
-            ButtonVelrobex mButton = new ButtonHome();
-            mButton.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(button_Home_Click));
+            ButtonExeliqo mButton = new ButtonHome();
+            mButton.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(button_Home_Click));
 
             Grid.SetRow(mButton, 0);
             Grid.SetColumn(mButton, 0);
@@ -75,9 +75,9 @@ namespace lantetra.uc.footer
 
         private void button_Home_Click(object sender, EventArgs e)
         {
-            if (sender is ButtonVelrobex)
+            if (sender is ButtonExeliqo)
             {
-                (sender as ButtonVelrobex).unlockButtonState();
+                (sender as ButtonExeliqo).unlockButtonState();
                 // Walks a fixed parent chain up to the window: footer inside a ContentControl,
                 // inside a Grid, inside Uc_ModuleMain, inside MainWindow. Any other nesting yields
                 // null and the next dereference throws.
@@ -96,9 +96,9 @@ namespace lantetra.uc.footer
 
         private void unlockButton(object sender)
         {
-            if (sender is ButtonVelrobex)
+            if (sender is ButtonExeliqo)
             {
-                (sender as ButtonVelrobex).unlockButtonState();
+                (sender as ButtonExeliqo).unlockButtonState();
             }
         }
 

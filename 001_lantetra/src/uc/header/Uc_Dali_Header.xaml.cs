@@ -30,7 +30,7 @@ namespace lantetra.uc.header
     /// </summary>
     private void init()
     {
-      ButtonVelrobex _button = new ButtonDali360();
+      ButtonExeliqo _button = new ButtonDali360();
       _button.assignButtonClickEventHandler(button_Breadcrumb_Click);
       Grid.SetRow(_button, 0);
       Grid.SetColumn(_button, 0);
@@ -65,7 +65,7 @@ namespace lantetra.uc.header
             Grid_Header_Dali.Children.Add(_link.Button);
 
            // Every breadcrumb link here is disabled, so only the column-0 button navigates.
-           _link.Button.Button_Velrobex.IsEnabled = false;
+           _link.Button.Button_Exeliqo.IsEnabled = false;
            _row = _row + 2;
           }
           else
@@ -86,11 +86,11 @@ namespace lantetra.uc.header
     {
       if (_controller != null)
       {
-        if (sender is ButtonVelrobex)
+        if (sender is ButtonExeliqo)
         {
           // Any click on the column-0 button returns to the desk view, whatever the sender's tag.
           _controller.loadView(View.VIEW_DALI_DESK);
-          (sender as ButtonVelrobex).notifyButtonClickEventHandled();
+          (sender as ButtonExeliqo).notifyButtonClickEventHandled();
         }
         else
         {

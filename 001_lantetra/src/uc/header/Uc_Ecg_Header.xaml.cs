@@ -27,7 +27,7 @@ namespace lantetra.uc.header
 
     private void init()
     {
-      ButtonVelrobex _button = new ButtonEcg();
+      ButtonExeliqo _button = new ButtonEcg();
       // At production level the entry button is switched off and gets no click handler.
       UserLevel userLevel = RegistryManager.getUserLevel();
 
@@ -71,13 +71,13 @@ namespace lantetra.uc.header
             _link.Button.Tag = (int)_link.View;
             Grid_Header.Children.Add(_link.Button);
             // The init view's link is shown but disabled; all others navigate to their own view.
-            if (_link.View != View.VIEW_INIT)
+            if (_link.View != View.VIEW_EMPTY)
             {
               _link.Button.assignButtonClickEventHandler(button_Breadcrumb_Click);
             }
             else
             {
-              _link.Button.Button_Velrobex.IsEnabled = false;
+              _link.Button.Button_Exeliqo.IsEnabled = false;
             }
             _row = _row + 2;
           }
@@ -96,11 +96,11 @@ namespace lantetra.uc.header
 
     private void button_Breadcrumb_Click(object sender, EventArgs e)
     {
-      if (sender is ButtonVelrobex)
+      if (sender is ButtonExeliqo)
       {
         // Unlike the entry button, this handler does not check the controller for null or notify
         // the button.
-        _controller.loadView((View)(sender as ButtonVelrobex).Tag);
+        _controller.loadView((View)(sender as ButtonExeliqo).Tag);
       }
       else
       {
@@ -111,10 +111,10 @@ namespace lantetra.uc.header
     {
       if (_controller != null)
       {
-        if (sender is ButtonVelrobex)
+        if (sender is ButtonExeliqo)
         {
           _controller.loadView(View.VIEW_ECG_ENTRYPAGE);
-          (sender as ButtonVelrobex).notifyButtonClickEventHandled();
+          (sender as ButtonExeliqo).notifyButtonClickEventHandled();
         }
         else
         {

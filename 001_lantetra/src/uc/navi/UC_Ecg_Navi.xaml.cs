@@ -1,16 +1,10 @@
 using lantetra.lib.controller;
 using lantetra.lib.grid_manager;
-using lantetra.lib.style_manager;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using velrobex_cli.Visitor.Design;
-using lantetra.lib.file_parser;
-using lantetra.lib.calculator;
 using lantetra.lib.enums;
-using lantetra.lib.gui_generator;
-using lantetra.lib.json_generator;
 using lantetra.uc.button;
 
 namespace lantetra.uc.navi
@@ -21,7 +15,7 @@ namespace lantetra.uc.navi
     public partial class Uc_Ecg_Navi : System.Windows.Controls.UserControl
     {
         protected EcgController _controller = null;
-        protected List<ButtonVelrobex> _buttonList = new List<ButtonVelrobex>();
+        protected List<ButtonExeliqo> _buttonList = new List<ButtonExeliqo>();
 
         /// <summary>
         ///   Initializes a new instance of the <see cref="Uc_Ecg_Navi">Uc_Ecg_Navi</see> class.
@@ -37,7 +31,7 @@ namespace lantetra.uc.navi
         /// pRow must increase by 2 per call starting at 0, because each call after the first adds a
         /// 3 px spacer plus a 50 px row; for example the third call uses row 4.
         /// </summary>
-        protected void addButton(ButtonVelrobex pButton, int pRow, int pColumn)
+        protected void addButton(ButtonExeliqo pButton, int pRow, int pColumn)
         {
             // row
             if (pRow > 0)
@@ -59,7 +53,7 @@ namespace lantetra.uc.navi
 
         public void reset()
         {
-            foreach (ButtonVelrobex b in _buttonList)
+            foreach (ButtonExeliqo b in _buttonList)
             {
                 b.unlockButtonState();
             }
@@ -69,7 +63,7 @@ namespace lantetra.uc.navi
         /// Handels a click event that is triggered by an control of type UserControl
         /// </summary>
         /// <param name="sender">Source of the sender event</param>
-        protected virtual bool handleClickEvent(ButtonVelrobex sender)
+        protected virtual bool handleClickEvent(ButtonExeliqo sender)
         {
             // not implemented, must be overwritten by child class
             return false;
@@ -79,24 +73,24 @@ namespace lantetra.uc.navi
         {
             if (this._controller != null)
             {
-                if (sender is ButtonVelrobex)
+                if (sender is ButtonExeliqo)
                 {
                     this.reset();
                     // A false return from the override, which the base class always returns,
                     // unlocks the clicked button again after notification, so actions that do not
                     // open a view leave no button highlighted.
-                    Boolean lockButton = this.handleClickEvent(sender as ButtonVelrobex);
-                    (sender as ButtonVelrobex).notifyButtonClickEventHandled();
+                    Boolean lockButton = this.handleClickEvent(sender as ButtonExeliqo);
+                    (sender as ButtonExeliqo).notifyButtonClickEventHandled();
 
                     if (lockButton == false)
                     {
-                        (sender as ButtonVelrobex).unlockButtonState();
+                        (sender as ButtonExeliqo).unlockButtonState();
                     }
                 }
             }
         }
 
-        private void button_FirmwareUpdate_Click(object sender, RoutedEventArgs e)
+        protected void button_FirmwareUpdate_Click(object sender, RoutedEventArgs e)
         {
             this._controller.loadView(View.VIEW_ECG_FW_UPDATE, null);
         }

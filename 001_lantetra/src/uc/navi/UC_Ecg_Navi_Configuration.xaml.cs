@@ -3,8 +3,6 @@ using lantetra.lib.enums;
 using lantetra.lib.ecg_configuration_group;
 using lantetra.lib.exception;
 using _velrobex.lib.parameter;
-using lantetra.lib.soft_resource;
-using lantetra.lib.style_manager;
 using lantetra.lib.grid_manager;
 using lantetra.lib.factory;
 
@@ -23,7 +21,7 @@ namespace lantetra.uc.navi
     public partial class Uc_Ecg_Navi_Configuration : UserControl
     {
         private EcgController _controller = null;
-        private List<ButtonVelrobex> _buttonList = new List<ButtonVelrobex>();
+        private List<ButtonExeliqo> _buttonList = new List<ButtonExeliqo>();
 
         /// <summary>
         ///   Initializes a new instance of the <see cref="Uc_Ecg_Navi_Configuration">Uc_Ecg_Navi_Configuration</see> class.
@@ -49,8 +47,8 @@ namespace lantetra.uc.navi
             if (list != null)
             {
                 int row = 0;
-                ButtonVelrobex button = null;
-                VelrobexButtonFactory buttonFactory = new VelrobexButtonFactory();
+                ButtonExeliqo button = null;
+                ExeliqoButtonFactory buttonFactory = new ExeliqoButtonFactory();
 
                 foreach (EcgConfigurationGroup configurationGroup in list)
                 {
@@ -69,7 +67,7 @@ namespace lantetra.uc.navi
                         button.assignButtonClickEventHandler(this.button_Click);
                         // The group ID is stored on the inner button so the click handler can pass
                         // it on without a lookup.
-                        button.Button_Velrobex.Tag = configurationGroup.ID;
+                        button.Button_Exeliqo.Tag = configurationGroup.ID;
                         Grid.SetColumn(button, 0);
                         Grid.SetRow(button, row);
                         this.mygrid.Children.Add(button);
@@ -84,26 +82,26 @@ namespace lantetra.uc.navi
         /// <summary>
         ///   Handles the OnClick event of the button control.
         /// </summary>
-        /// <param name="sender">Sender object: must be of type <see cref="ButtonVelrobex">ButtonVelrobex</see>.</param>
+        /// <param name="sender">Sender object: must be of type <see cref="ButtonExeliqo">ButtonExeliqo</see>.</param>
         /// <param name="e">The <see cref="EventArgs">EventArgs</see> instance containing the event data.</param>
         private void button_Click(object sender, EventArgs e)
         {
             if (this._controller != null)
             {
-                if(sender is ButtonVelrobex)
+                if(sender is ButtonExeliqo)
                 {
                     // All group buttons are unlocked so that only the clicked one stays
                     // highlighted.
-                    foreach (ButtonVelrobex b in this._buttonList)
+                    foreach (ButtonExeliqo b in this._buttonList)
                     {
                         b.unlockButtonState();
                     }
 
-                    ButtonVelrobex eb = (sender as ButtonVelrobex);
+                    ButtonExeliqo eb = (sender as ButtonExeliqo);
 
                     List<Parameter> parameterList = new List<Parameter>();
                     // The view reads the selected group from the "cfgGroupId" parameter.
-                    parameterList.Add(new Parameter("cfgGroupId", eb.Button_Velrobex.Tag));
+                    parameterList.Add(new Parameter("cfgGroupId", eb.Button_Exeliqo.Tag));
                     this._controller.loadView(View.VIEW_ECG_CFG, parameterList);
                     eb.notifyButtonClickEventHandled(); 
                 }

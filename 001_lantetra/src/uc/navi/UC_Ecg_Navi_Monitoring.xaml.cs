@@ -1,8 +1,5 @@
 using lantetra.lib.app_registry;
 using lantetra.lib.controller;
-using lantetra.lib.file_generator;
-using lantetra.lib.file_parser;
-using lantetra.lib.logger;
 using lantetra.lib.exception;
 using lantetra.lib.grid_manager;
 using System;
@@ -22,9 +19,9 @@ namespace lantetra.uc.navi
     {
         private EcgController _controller = null;
 
-        private ButtonVelrobex _buttonMonitor = new ButtonStartStopMonitoring();
-        private ButtonVelrobex _buttonLogging = new ButtonLogging();
-        private ButtonVelrobex _buttonOpenLogfile = new ButtonOpenLogfile();
+        private ButtonExeliqo _buttonMonitor = new ButtonStartStopMonitoring();
+        private ButtonExeliqo _buttonLogging = new ButtonLogging();
+        private ButtonExeliqo _buttonOpenLogfile = new ButtonOpenLogfile();
 
         /// <summary>
         ///   Initializes a new instance of the <see cref="Uc_Ecg_Navi_Monitoring">Uc_Ecg_Navi_Monitoring</see> class.

@@ -2,12 +2,9 @@ using lantetra.Properties;
 using lantetra.uc.button;
 using System.Windows.Controls;
 using System.Windows.Media;
-using lantetra.lib.calculator;
 using lantetra.lib.controller;
 using lantetra.lib.enums;
-using lantetra.lib.event_manager;
 using lantetra.lib.registry_manager;
-using lantetra.lib.style_manager;
 using lantetra.lib.grid_manager;
 
 using System;
@@ -22,12 +19,12 @@ namespace lantetra.uc.navi
     {
         private static lantetra.Properties.Settings _settings = lantetra.Properties.Settings.Default;
         private EcgController _controller = null;
-        private ButtonVelrobex _buttonOverview = new ButtonOverview();
-        private ButtonVelrobex _buttonSingleProgramming = new ButtonSingleProgramming();
-        private ButtonVelrobex _buttonInstallationProgramming = new ButtonInstallationProgramming();
-        private ButtonVelrobex _buttonFactoryProgramming = new ButtonFactoryProgramming();
-        private ButtonVelrobex _buttonOpen = new ButtonOpen();
-        private ButtonVelrobex _buttonScan = new ButtonScan();
+        private ButtonExeliqo _buttonOverview = new ButtonOverview();
+        private ButtonExeliqo _buttonSingleProgramming = new ButtonSingleProgramming();
+        private ButtonExeliqo _buttonInstallationProgramming = new ButtonInstallationProgramming();
+        private ButtonExeliqo _buttonFactoryProgramming = new ButtonFactoryProgramming();
+        private ButtonExeliqo _buttonOpen = new ButtonOpen();
+        private ButtonExeliqo _buttonScan = new ButtonScan();
         protected SolidColorBrush _colorOk = new SolidColorBrush(Color.FromArgb(_settings.ColorOk.A, _settings.ColorOk.R, _settings.ColorOk.G, _settings.ColorOk.B));
         protected SolidColorBrush _colorError = new SolidColorBrush(Color.FromArgb(_settings.ColorError.A, _settings.ColorError.R, _settings.ColorError.G, _settings.ColorError.B));
         protected delegate void dispatcherCallback();
@@ -212,9 +209,9 @@ namespace lantetra.uc.navi
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void button_Open_Click(object sender, EventArgs e)
         {
-            // Only a ButtonVelrobex sender is handled, because its lock state has to be released
+            // Only a ButtonExeliqo sender is handled, because its lock state has to be released
             // on failure.
-            if (sender is ButtonVelrobex)
+            if (sender is ButtonExeliqo)
             {
                 // After a successful open, init() rebuilds the grid so the production layout can
                 // now show single programming, then switches straight to that view.
@@ -227,7 +224,7 @@ namespace lantetra.uc.navi
                 }
                 else
                 {
-                    (sender as ButtonVelrobex).unlockButtonState();
+                    (sender as ButtonExeliqo).unlockButtonState();
                 }
             }
         }

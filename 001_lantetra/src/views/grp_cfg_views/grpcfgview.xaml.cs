@@ -8,7 +8,6 @@ using lantetra.lib.ecg_setting;
 using lantetra.lib.transformator;
 using lantetra.parameterization.sub_cfg_views;
 using lantetra.views.sub_cfg_views;
-using lantetra.lib.configuration;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
@@ -82,20 +81,20 @@ namespace lantetra.views.grp_cfg_views
                             switch (lEcgTypeId)
                             {
                                 // Device types C and D share one variant.
-                                case (uint)EcgTypes.SUBTYPE_A_3061DALIEDXXXSC:
+                                case (uint)EcgType.A:
                                     addSubCfgView(new SubConfigView_Slider_DcDetection_A(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_B_3059AMXDALIXXXSC:
+                                case (uint)EcgType.B:
                                     addSubCfgView(new SubConfigView_Slider_DcDetection_B(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_C_3061A5X0:
-                                case (uint)EcgTypes.SUBTYPE_D_3061XXXC:
+                                case (uint)EcgType.C:
+                                case (uint)EcgType.D:
                                     addSubCfgView(new SubConfigView_Slider_DcDetection_C(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_E_3061BXXXSC:
+                                case (uint)EcgType.E:
                                     addSubCfgView(new SubConfigView_Slider_DcDetection_E(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_F_3052DALIEDXXXSC:
+                                case (uint)EcgType.F:
                                     addSubCfgView(new SubConfigView_Slider_DcDetection_F(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;
                             }
@@ -105,13 +104,13 @@ namespace lantetra.views.grp_cfg_views
                         case (uint)SettingUiTypes.CHECKBOX_DC_DETECTION:
                             switch (lEcgTypeId)
                             {
-                                case (uint)EcgTypes.SUBTYPE_A_3061DALIEDXXXSC:
+                                case (uint)EcgType.A:
                                     addSubCfgView(new SubConfigView_Checkbox_DcDetection_A(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_B_3059AMXDALIXXXSC:
+                                case (uint)EcgType.B:
                                     addSubCfgView(new SubConfigView_Checkbox_DcDetection_B(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_F_3052DALIEDXXXSC:
+                                case (uint)EcgType.F:
                                     addSubCfgView(new SubConfigView_Checkbox_DcDetection_F(_controller, lEcgSetting.MemBnkNum, lEcgSetting.DataOffset, lEcgSetting.DataLen));
                                     break;                                
                             }
@@ -133,7 +132,7 @@ namespace lantetra.views.grp_cfg_views
                         case (uint)SettingUiTypes.GRAPH_DIMMING_METHOD:
                             switch (lEcgTypeId)
                             {
-                                case (uint)EcgTypes.SUBTYPE_C_3061A5X0:
+                                case (uint)EcgType.C:
                                     addSubCfgView(new SubConfigView_DimmingMethod(_controller));
                                     break;
                             }
@@ -144,17 +143,17 @@ namespace lantetra.views.grp_cfg_views
                         case (uint)SettingUiTypes.GRAPH_TEMPERATURE:
                             switch (lEcgTypeId)
                             {
-                                case (uint)EcgTypes.SUBTYPE_A_3061DALIEDXXXSC:
+                                case (uint)EcgType.A:
                                     addSubCfgView(new SubConfigView_2DGraph_Temperature_A(_controller));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_B_3059AMXDALIXXXSC:
+                                case (uint)EcgType.B:
                                     addSubCfgView(new SubConfigView_2DGraph_Temperature_B(_controller));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_C_3061A5X0:
-                                case (uint)EcgTypes.SUBTYPE_D_3061XXXC:
+                                case (uint)EcgType.C:
+                                case (uint)EcgType.D:
                                     addSubCfgView(new SubConfigView_2DGraph_Temperature_C(_controller));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_F_3052DALIEDXXXSC:
+                                case (uint)EcgType.F:
                                     addSubCfgView(new SubConfigView_2DGraph_Temperature_F(_controller));
                                     break;
                             }
@@ -163,8 +162,8 @@ namespace lantetra.views.grp_cfg_views
                         case (uint)SettingUiTypes.GRAPH_DETECT_AND_REACT:
                             switch (lEcgTypeId)
                             {
-                                case (uint)EcgTypes.SUBTYPE_C_3061A5X0:
-                                case (uint)EcgTypes.SUBTYPE_D_3061XXXC:                                    
+                                case (uint)EcgType.C:
+                                case (uint)EcgType.D:                                    
                                     addSubCfgView(new SubConfigView_2DGraph_Detect_And_React_C(_controller));
                                     break;
                             }
@@ -173,20 +172,20 @@ namespace lantetra.views.grp_cfg_views
                         case (uint)SettingUiTypes.GRAPH_CLO:
                             switch (lEcgTypeId)
                             {
-                                case (uint)EcgTypes.SUBTYPE_A_3061DALIEDXXXSC:
+                                case (uint)EcgType.A:
                                     addSubCfgView(new SubConfigView_2DGraph_LedDegradation_A(_controller));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_B_3059AMXDALIXXXSC:
+                                case (uint)EcgType.B:
                                     addSubCfgView(new SubConfigView_2DGraph_LedDegradation_B(_controller));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_C_3061A5X0:
-                                case (uint)EcgTypes.SUBTYPE_D_3061XXXC:
+                                case (uint)EcgType.C:
+                                case (uint)EcgType.D:
                                     addSubCfgView(new SubConfigView_2DGraph_LedDegradation_C(_controller));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_E_3061BXXXSC:
+                                case (uint)EcgType.E:
                                     addSubCfgView(new SubConfigView_2DGraph_LedDegradation_E(_controller));
                                     break;
-                                case (uint)EcgTypes.SUBTYPE_F_3052DALIEDXXXSC:
+                                case (uint)EcgType.F:
                                     addSubCfgView(new SubConfigView_2DGraph_LedDegradation_F(_controller));
                                     break;
                             }

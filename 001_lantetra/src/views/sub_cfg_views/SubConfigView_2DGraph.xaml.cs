@@ -533,7 +533,7 @@ namespace lantetra.views.sub_cfg_views
                 // The matching X box gives the point's X so the point is found by both
                 // coordinates.
                 object tbX = null;
-                foreach (UIElement s in uiec)
+                foreach (System.Windows.UIElement s in uiec)
                 {
                     if (
                             (s is TextBox)

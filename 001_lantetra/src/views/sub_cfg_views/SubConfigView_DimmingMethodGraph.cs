@@ -10,7 +10,7 @@ using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.Annotations;
-using _exeliqo.lib.dali;
+using _velrobex.lib.dali;
 
 namespace lantetra.views.sub_cfg_views
 {
@@ -612,7 +612,7 @@ namespace lantetra.views.sub_cfg_views
             {
                 Color = OxyColors.YellowGreen,
                 LineJoin = LineJoin.Round,
-                Smooth = true
+                InterpolationAlgorithm = InterpolationAlgorithms.CanonicalSpline
             };
 
             LineSeries lReferencePointSerie = new LineSeries()

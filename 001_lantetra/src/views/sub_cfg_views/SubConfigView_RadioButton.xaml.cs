@@ -116,7 +116,7 @@ namespace lantetra.views.sub_cfg_views
     using lantetra.Properties;
     using lantetra.lib.ecg_configuration_group;
     using lantetra.lib.enums;
-    using lantetra.lib.velrobex_def;
+    using lantetra.lib.exeliqo_def;
     using lantetra.lib.grid_manager;
 
     /// <summary>
@@ -178,7 +178,7 @@ namespace lantetra.views.sub_cfg_views
 
                 // resource manager for this file
                 ResourceManager resourceManager = Properties.Resources.ResourceManager;
-                byte[] map = VelrobexDef.MAP_GROUP_ID_ON_BIT_POS;
+                byte[] map = ExeliqoDef.MAP_GROUP_ID_ON_BIT_POS;
 
                 int rowCount = 0;
                 foreach (EcgConfigurationGroup ecgConfigGroup in _configurationGroups)
@@ -231,7 +231,7 @@ namespace lantetra.views.sub_cfg_views
         /// </summary>
         private void save(object sender, RoutedEventArgs e)
         {
-            byte[] map = VelrobexDef.MAP_GROUP_ID_ON_BIT_POS;
+            byte[] map = ExeliqoDef.MAP_GROUP_ID_ON_BIT_POS;
             ushort newConfigGroupSettings = 0;
             foreach (EcgConfigurationGroup configGroup in _configurationGroups)
             {
@@ -288,7 +288,7 @@ namespace lantetra.views.sub_cfg_views
     using lantetra.lib.controller;
     using lantetra.lib.ecg_setting;
     using lantetra.Properties;
-    using lantetra._velrobex.lib.utilities;
+    using _velrobex.lib.utilities;
     using System.Resources;
     using System.Windows.Input;
 

@@ -20,7 +20,7 @@ namespace lantetra.uc.content.dali
 		/// goes through it.
 		/// </summary>
 		private DaliController _controller = null;
-		private ButtonVelrobex _buttonSend = new ButtonLiveTest()
+		private ButtonExeliqo _buttonSend = new ButtonLiveTest()
 		{
 			HorizontalAlignment = HorizontalAlignment.Left
 		};
@@ -54,7 +54,7 @@ namespace lantetra.uc.content.dali
 			// XAML grid.
 			Grid.SetRow( this._buttonSend, 12);
 			Grid.SetColumn( this._buttonSend, 4);
-			this._buttonSend.assignButtonClickEventHandler(new ButtonVelrobex.ButtonVelrobexClickEventHandler(this.Dt8CommandSend_Click));
+			this._buttonSend.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(this.Dt8CommandSend_Click));
 			this.Grid_DT8.Children.Add(this._buttonSend);
 			this._dapSlider = new Jalmedex_Slider(this._controller, "  Direct ARC Power", 0, 0, 254);
 			Grid.SetRow(this._dapSlider, 10);

@@ -1,17 +1,8 @@
-using exeliqo_cli.liveMeasurement;
 using lantetra.lib.controller;
 using lantetra.lib.interfaces;
-using lantetra.lib.logic;
-using lantetra.lib.persistence;
 using lantetra.lib.project;
-using lantetra.lib.project.protocol;
-using lantetra.lib.project.run;
 using lantetra.uc.button;
-using lantetra.uc.misc;
 using lantetra.uc.uielement;
-using lantetra.uc.window;
-using lantetra.uc.zigbear;
-using lantetra.utils;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,12 +1,7 @@
 using lantetra.lib.controller;
-using lantetra.lib.enumeration;
-using lantetra.lib.exceptions;
 using lantetra.lib.interfaces;
-using lantetra.lib.program;
 using System.Windows;
 using System.Windows.Controls;
-using lantetra.lib.model;
-using lantetra.lib.dlc.toolbox.mbox;
 using System.Windows.Threading;
 using lantetra.lib.project;
 

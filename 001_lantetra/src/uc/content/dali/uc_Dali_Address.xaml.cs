@@ -6,7 +6,6 @@ using lantetra.uc.button;
 using lantetra.lib.interfaces;
 using lantetra.lib.project;
 using lantetra.lib.controller;
-using OxyPlot;
 
 
 namespace lantetra.uc.content.dali

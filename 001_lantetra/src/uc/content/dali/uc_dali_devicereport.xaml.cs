@@ -1,7 +1,4 @@
 using lantetra.lib.controller;
-using lantetra.lib.exeliqo.ECG;
-using lantetra.lib.exeliqo.ECG.io;
-using lantetra.lib.exeliqo.common;
 using lantetra.lib.interfaces;
 using lantetra.lib.project;
 using System.Windows.Controls;

@@ -1,13 +1,10 @@
 using lantetra.lib.controller;
-using lantetra.lib.logger;
 using lantetra.lib.project;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using System.Windows.Controls;
 using lantetra.lib.interfaces;
-using lantetra.lib.exeliqo.ECG;
-using lantetra.lib.exeliqo.common;
 
 namespace lantetra.uc.content.dali
 {

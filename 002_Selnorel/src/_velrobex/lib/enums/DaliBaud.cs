@@ -8,6 +8,9 @@ namespace _velrobex.lib.enums
         BAUD_4800,
         BAUD_2400,
         BAUD_1600,
-        BAUD_1200
+        BAUD_1200,
+        BAUD_600,
+        BAUD_AUTO,
+        BAUD_500K
     }
 }
