@@ -13,6 +13,7 @@ using lantetra.lib.printer;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using System.Windows;
 using _velrobex.lib.enums;
@@ -64,12 +65,10 @@ namespace lantetra
 
             writeConfiguration();
 
-            // After a programming run the process exits with code 0. Failures have already exited
-            // inside writeConfiguration with their own codes.
-            if (AppRegistry.getValue("projectfile") != null)
-            {
-                Environment.Exit(0);
-            }
+            // Every run ends here with code 0, so the hidden window does not keep the process alive
+            // after help or the port list. Failures have already exited inside writeConfiguration
+            // with their own codes.
+            Environment.Exit(0);
 
         }
 
@@ -196,6 +195,8 @@ namespace lantetra
 
         private void initController()
         {
+            // SQLite would create a missing file empty; the generic catch exits with -1.
+            if (!File.Exists(_pathDb)) throw new FileNotFoundException("Database not found: " + _pathDb);
             _controller = new EcgController(
                 this._exeliqo,
                 new SQLiteConnection(new SQLitePlatformGeneric(), _pathDb),

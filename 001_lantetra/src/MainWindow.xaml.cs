@@ -113,6 +113,8 @@ namespace lantetra
             SplashScreen splashscreen = new SplashScreen();
             WindowManager.centerWindow(splashscreen, 800, 400);
             splashscreen.Show();
+            // Lets the splash screen paint before the wait blocks this thread.
+            splashscreen.Dispatcher.Invoke(new Action(() => { }), System.Windows.Threading.DispatcherPriority.ContextIdle);
             Thread.Sleep(2000);
             splashscreen.Close();
         }

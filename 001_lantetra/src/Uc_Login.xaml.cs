@@ -222,6 +222,8 @@ namespace lantetra
                 _adminLoginRequestSent = true;
                 if (!Grid_Parent.Children.Contains(this._buttonBackend))
                 {
+                    // The credentials are checked: the next click on login enters directly.
+                    _buttonLogin.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(buttonLoginClick));
                     _buttonBackend.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(buttonBackendClick));
                     Grid.SetRow(_buttonBackend, 1);
                     Grid.SetColumn(_buttonBackend, 2);
@@ -317,7 +319,7 @@ namespace lantetra
 
         private void OnRequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
-            Process.Start(e.Uri.AbsoluteUri);
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 

@@ -34,6 +34,12 @@ namespace lantetra
             Grid.SetRow(buttonDali, 0);
             Grid.SetColumn(buttonDali, 2);
             this.StackPanel_Grid.Children.Add(buttonDali);
+
+            ButtonExeliqo buttonTestEcg = new ButtonTestEcg();
+            buttonTestEcg.assignButtonClickEventHandler(new ButtonExeliqo.ButtonExeliqoClickEventHandler(button_Test_ECG_Click));
+            Grid.SetRow(buttonTestEcg, 0);
+            Grid.SetColumn(buttonTestEcg, 4);
+            this.StackPanel_Grid.Children.Add(buttonTestEcg);
         }
 
         private void button_ECG_Click(object sender, EventArgs e)

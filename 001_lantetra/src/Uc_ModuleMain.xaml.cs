@@ -33,11 +33,11 @@ namespace lantetra
                     this._controller = new lantetra.lib.controller.EcgController(this._velrobex, pDbConnection, this.cc_header, cc_main, cc_navi, cc_footer, cc_info);
                     break;
                 case VelrobexModule.MODULE_ECG:
-                    this._velrobex.setCommunicator(CommunicatorType.SERIAL, null);
+                    this._velrobex.setCommunicator(CommunicatorType.SERIAL_AUTO, null);
                     this._controller = new lantetra.lib.controller.EcgController(this._velrobex, pDbConnection, cc_header, cc_main, cc_navi, cc_footer, cc_info);
                     break;
                 case VelrobexModule.MODULE_DALI:
-                    this._velrobex.setCommunicator(CommunicatorType.SERIAL, null);
+                    this._velrobex.setCommunicator(CommunicatorType.SERIAL_AUTO, null);
                     this._controller = new lantetra.lib.controller.DaliController(this._velrobex, pDbConnection, cc_header, cc_main, cc_navi, cc_footer, cc_info);
                     break;
                 // LMS and HCL build no controller, leaving _controller null and the content areas

@@ -196,5 +196,27 @@ INSERT INTO exeliqo_setting_options (rel_devices_memory_bank_locations_id, resou
   (7, 'text_active', 1, 1),
   (7, 'text_inactive', 0, 2);
 
+-- Temperature derating (switch (3,15,1), curve (3,17,22)) and DC detection (switch (3,10,1) for
+-- level (3,11,1) and lock (3,12,1)): the type A views hard-wire these addresses, which overlap the
+-- lock bits and password of group 6, so all stay 0 (bytes without default rows read as 0).
+INSERT INTO exeliqo_ecg_configuration_groups (id, name, resource_symbol, parent_id, group_order) VALUES
+  (5, 'Temperature', 'cfg_temperature', 0, 5),
+  (7, 'DC detection', 'cfg_dc_detection', 0, 7);
+INSERT INTO exeliqo_rel_devices_configuration_groups (rel_devices_fw_versions_id, configuration_group_id)
+  VALUES (1, 5), (1, 7);
+INSERT INTO exeliqo_memory_bank_locations (id, memory_bank_number, memory_bank_data_offset, memory_bank_data_length) VALUES
+  (8, 3, 10, 1), (9, 3, 11, 1), (10, 3, 12, 1), (11, 3, 15, 1), (12, 3, 17, 22);
+INSERT INTO exeliqo_rel_devices_memory_bank_locations
+  (id, rel_devices_fw_versions_id, memory_bank_locations_id, configuration_group_id, unit, setting_ui_types_id, resource_symbol, is_multi_byte_value, ui_element_order) VALUES
+  (8, 1, 8, 7, '', 1, 'text_dc_detection', 0, 2),
+  (9, 1, 9, 7, '%', 8, 'text_dc_dimming_level', 0, 1),
+  (10, 1, 10, 7, '', 9, 'text_dc_level_locked', 0, 0),
+  (11, 1, 11, 5, '', 1, 'text_temperature_detection', 0, 1),
+  (12, 1, 12, 5, '', 6, '', 0, 0);
+-- The level slider's limits are in percent (its transformator maps 0..254 to 0..100); they are
+-- read through its default row.
+INSERT INTO exeliqo_ecg_configuration_default_values (rel_devices_memory_bank_locations_id, value, value_order) VALUES (9, 0, 0);
+INSERT INTO exeliqo_ecg_configuration_min_max_values (rel_devices_memory_bank_locations_id, min_value, max_value) VALUES (9, 0, 100);
+
 INSERT INTO velrobex_ecg_monitors (id, name, data_unit, memory_bank_number, memory_bank_data_offset, memory_bank_data_length, rel_devices_fw_versions_id, value_transformers_id)
   VALUES (1, 'Temperature', '°C', 2, 20, 1, 1, 2);

@@ -71,7 +71,7 @@ namespace lantetra.lib
             }
             set
             {
-                toggleLightOn();
+                _lightOn = value;
             }
         }
 

@@ -20,9 +20,10 @@ namespace selnorel_gui
 
         /// <summary>
         /// Startup swaps to this window only when -nodesktop is given; otherwise the StartupUri
-        /// from App.xaml stays in force.
+        /// from App.xaml stays in force. The leading '/' resolves it from the application root, not
+        /// from the folder of App.xaml, whose loading sets the base for relative startup URIs.
         /// </summary>
-        private const string CLI_XAML_FILE = "Cli.xaml";
+        private const string CLI_XAML_FILE = "/Cli.xaml";
 
         /// <summary>
         /// The order matters: option defaults go into the registry first, then the parsed arguments

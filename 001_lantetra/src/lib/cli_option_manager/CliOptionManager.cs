@@ -14,7 +14,7 @@ namespace lantetra.lib.cli_option_manager
             // line the columns up in the printed help.
             _options.Add( new CliOption( "help", false, "\t\t\t\tDisplay this help" ) );
             _options.Add( new CliOption( "factory", false, "\t\t\tEnables the factory programming" ) );
-            _options.Add( new CliOption( "nodektop", false, "\t\t\tUse only the console version (CLI)" ) );
+            _options.Add( new CliOption( "nodesktop", false, "\t\t\tUse only the console version (CLI)" ) );
             // A null default marks an option that takes a value, named by the fourth argument,
             // with no preset.
             _options.Add( new CliOption( "port", null, "\t\tPort to use", "portname" ) );

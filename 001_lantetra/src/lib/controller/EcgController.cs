@@ -1498,6 +1498,7 @@ namespace lantetra.lib.controller
                         {
                             System.Diagnostics.Process p = new System.Diagnostics.Process();
                             p.StartInfo.FileName = openFileDialog.FileName;
+                            p.StartInfo.UseShellExecute = true;
                             p.Start();
                             p.WaitForInputIdle();
                         }

@@ -388,6 +388,8 @@ namespace lantetra.lib.db_manager
         {
             uint retval = 0;
 
+            // Trimmed as createUser and editUser trim before hashing.
+            pPassword = pPassword.Trim();
             string password = _velrobex.lib.utilities.Utilities.getEncryptedPassword(pPassword);
 
             string sqlCommand = @"

@@ -11,6 +11,14 @@ namespace lantetra.lib.ecg_setting
             // Do nothing
         }
 
+        /// <summary>
+        /// Shallow copy; the Values list is shared until one of the two is given a new list.
+        /// </summary>
+        public EcgSetting copy()
+        {
+            return (EcgSetting)MemberwiseClone();
+        }
+
         public bool isDummySetting()
         {
             // Bank number 0xFF marks a placeholder setting rather than a real memory location.

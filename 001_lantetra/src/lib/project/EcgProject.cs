@@ -95,7 +95,7 @@ namespace lantetra.lib.project
         {
             get
             {
-                // Only the list is new; the EcgSetting objects are shared with _settings.
+                // The list is new, and so is each setting whose bytes are reversed below.
                 List<EcgSetting> returnSettings = new List<EcgSetting>( _settings ); // important to create new object, so original endianness still exists
 
                 var count = returnSettings.Count;
@@ -109,10 +109,10 @@ namespace lantetra.lib.project
                         {
                             if ( s.Endianness == Endianness.LITTLE_ENDIAN )
                             {
-                                // Assigns the getter's output back to the shared object. That
-                                // getter reverses little-endian multi-byte values, so each read of
-                                // Settings flips the stored byte order again.
-                                s.Values = new List<byte>( s.Values );
+                                // A copy takes the reversed bytes, so serializing it writes the
+                                // stored order and the project's own setting stays as it is.
+                                returnSettings[ i ] = s.copy();
+                                returnSettings[ i ].Values = new List<byte>( s.Values );
                             }
                         }
                     }

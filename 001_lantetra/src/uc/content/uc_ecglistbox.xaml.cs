@@ -90,6 +90,8 @@ namespace lantetra.uc.content {
                 if (myDatabindingListBoxItem != null) {
                     this._controller.raiseNoIdleEvent();
                     Byte myReadRetryCount = 0;
+                    // each click switches the lamp to the other state
+                    myDatabindingListBoxItem.toggleLightOn();
 
                     if (myDatabindingListBoxItem.LightOn) {
                         myReadRetryCount = 0;

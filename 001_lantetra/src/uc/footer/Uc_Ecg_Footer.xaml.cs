@@ -265,6 +265,12 @@ namespace lantetra.uc.footer
                         System.Windows.Controls.Grid.SetColumn(_buttonLiveTest, 0);
                         Grid_FooterContent.Children.Add(_buttonLiveTest);
                     }
+
+                    // The configuration view is checked again until a device allows the live test.
+                    if (pInfo.CurrentView != lib.enums.View.VIEW_ECG_CFG || Grid_FooterContent.Children.Contains(_buttonLiveTest))
+                    {
+                        _currentView = pInfo.CurrentView;
+                    }
                 }
 
                 // The export buttons are rebuilt only when the firmware selection flips, not on

@@ -11,7 +11,7 @@ namespace lantetra.uc.info
   /// <summary>
   /// Interaktionslogik für Uc_Dali_Info.xaml
   /// </summary>
-  public partial class Uc_Dali_Info : UserControl
+  public partial class Uc_Dali_Info : UserControl, lantetra.lib.interfaces.IDestructable
   {
     /// <summary>
     /// Static, so the timer callback can reach it; every new instance overwrites the controller
@@ -40,6 +40,14 @@ namespace lantetra.uc.info
       _controller = pController;
       _timer.Elapsed += OnTimedEvent;
       SpracheEnglish();
+    }
+
+    /// <summary>
+    /// Called by DaliController.destruct when the module is left, so the blink test stops sending.
+    /// </summary>
+    public void destruct()
+    {
+      _timer.Stop();
     }
 
     public void Button_Sprache_Click(object sender, RoutedEventArgs e)

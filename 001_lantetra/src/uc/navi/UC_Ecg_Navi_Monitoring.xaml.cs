@@ -99,6 +99,7 @@ namespace lantetra.uc.navi
                         // parsed here.
                         Process p = new Process();
                         p.StartInfo.FileName = openFileDialog.FileName;
+                        p.StartInfo.UseShellExecute = true;
                         p.Start();
                         // WaitForInputIdle throws if the started process has no message loop or no
                         // process is returned; the empty catch keeps those and start failures from

@@ -443,7 +443,7 @@ namespace _velrobex.lib.firmware_update_protocol
                         _progressEventHandler((byte)progress);
                     }
 
-                    if (progress < 100)
+                    if (progress < 100 && firmware != null)
                     {
                         /*
                          * Berechne die Übertragungszeit unter Verwendung des Medians - Median von bereits 20 Messungen
