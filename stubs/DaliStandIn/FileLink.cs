@@ -11,25 +11,23 @@ namespace DaliStandIn
 {
     public class FileLink : IDisposable
     {
+        private readonly Bus _bus;
         private readonly string _fileOut;
         private readonly string _fileIn;
         private volatile bool _running = true;
-        private long _readPos = 0;
+        private long _readPos;
 
         public FileLink(Bus pBus, string pFolder)
         {
-            Bus = pBus;
+            _bus = pBus;
             _fileOut = Path.Combine(pFolder, "bufferOut.txt");
             _fileIn = Path.Combine(pFolder, "bufferIn.txt");
+            // Frames already in the file were meant for an earlier peer.
+            _readPos = File.Exists(_fileOut) ? new FileInfo(_fileOut).Length : 0;
             Thread reader = new Thread(read);
             reader.IsBackground = true;
             reader.Start();
         }
-
-        /// <summary>
-        /// The gear that answer; a caller may put another bus behind the same link.
-        /// </summary>
-        public Bus Bus { get; set; }
 
         /// <summary>
         /// Polls bufferOut.txt for whole lines. The core recreates the file on every open, so a
@@ -83,7 +81,7 @@ namespace DaliStandIn
             {
                 return;
             }
-            byte[] answer = Bus.answer(Convert.FromHexString(hex));
+            byte[] answer = _bus.answer(Convert.FromHexString(hex));
             if (answer != null)
             {
                 byte[] line = Encoding.ASCII.GetBytes(string.Join(" ", answer.Select(b => b.ToString("X2"))) + "\r\n");

@@ -2,7 +2,7 @@
 // pseudo-terminal pair made by socat, whose other end (COM<n>) the core opens as its serial port.
 using System;
 using System.Collections.Generic;
-using System.IO.Ports;
+using System.IO;
 using System.Threading;
 
 namespace DaliStandIn
@@ -10,14 +10,13 @@ namespace DaliStandIn
     public class SerialLink : IDisposable
     {
         private readonly Bus _bus;
-        private readonly SerialPort _port;
+        private readonly FileStream _port;
         private volatile bool _running = true;
 
         public SerialLink(Bus pBus, string pPortPath)
         {
             _bus = pBus;
-            _port = new SerialPort(pPortPath, 38400, Parity.None, 8, StopBits.One);
-            _port.Open();
+            _port = new FileStream(pPortPath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
             Thread reader = new Thread(read);
             reader.IsBackground = true;
             reader.Start();
@@ -35,7 +34,7 @@ namespace DaliStandIn
                 int b;
                 try
                 {
-                    b = _port.BaseStream.ReadByte();
+                    b = _port.ReadByte();
                 }
                 catch (Exception)
                 {
@@ -51,8 +50,8 @@ namespace DaliStandIn
                     byte[] answer = buffer[0] == 0x2A ? _bus.answer(buffer.GetRange(0, 7).ToArray()) : null;
                     if (answer != null)
                     {
-                        _port.BaseStream.Write(answer, 0, answer.Length);
-                        _port.BaseStream.Flush();
+                        _port.Write(answer, 0, answer.Length);
+                        _port.Flush();
                         buffer.RemoveRange(0, 7);
                     }
                     else
@@ -66,7 +65,7 @@ namespace DaliStandIn
         public void Dispose()
         {
             _running = false;
-            _port.Close();
+            _port.Dispose();
         }
     }
 }

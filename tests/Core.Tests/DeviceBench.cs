@@ -26,25 +26,28 @@ namespace Core.Tests
         public const string FILE_STREAM = "{\"CommunicatorType\":3}";
         public const string SERIAL_COM7 = "{\"CommunicatorType\":2,\"Parameter\":[{\"Name\":\"port\",\"Value\":\"COM7\"}]}";
         public static readonly DeviceCore Server = new DeviceCore();
-        private static readonly FileLink _link = new FileLink(new Bus(), Directory.GetCurrentDirectory());
+        private static readonly Bus _bus = new Bus();
+        private static readonly FileLink _link = new FileLink(_bus, Directory.GetCurrentDirectory());
         private static bool _onFileLink = false;
 
         /// <summary>
-        /// Puts a fresh bus behind the file link, by default gear at 0 and 1 and one without a
-        /// short address. A query first lets the frames still queued reach the old bus.
+        /// Puts fresh gear on the file link's bus, by default at 0 and 1 and one without a short
+        /// address; the bus keeps its search address, which the core caches. A query first lets
+        /// the frames still queued reach the old gear.
         /// </summary>
-        public static Bus use(Bus pBus = null)
+        public static Bus use(params Gear[] pGear)
         {
             if (_onFileLink)
             {
                 Server.run(CMD_EXELIQO_IS_ANY_DEVICE_CONNECTED);
             }
-            _link.Bus = pBus ?? Bus.fromArgs(new string[0]);
+            _bus.Gears.Clear();
+            _bus.Gears.AddRange(pGear.Length > 0 ? pGear : Bus.fromArgs(new string[0]).Gears);
             if (!_onFileLink)
             {
                 connect(FILE_STREAM);
             }
-            return _link.Bus;
+            return _bus;
         }
 
         /// <summary>
@@ -53,7 +56,8 @@ namespace Core.Tests
         /// </summary>
         public static void onSerial(Bus pBus, Action pBody)
         {
-            use(new Bus());
+            use();
+            _bus.Gears.Clear();
             File.Delete("COM7");
             File.Delete("bag.tty");
             using Process socat = Process.Start("socat", "pty,raw,echo=0,link=COM7 pty,raw,echo=0,link=bag.tty");

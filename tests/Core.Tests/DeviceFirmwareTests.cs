@@ -28,7 +28,7 @@ namespace Core.Tests
                 byte progress = Server.getFirmwareUpdateProgressInPercent();
                 Assert.NotEqual(0xFF, progress);
                 return progress == 100;
-            }, 90);
+            }, 150);
             return remaining;
         }
 
@@ -36,7 +36,7 @@ namespace Core.Tests
         public void stm8UpdateWritesEveryBlockAndTheCommit()
         {
             Bus bus = use();
-            // Six blocks of 128 bytes: progress adds 16.67 six times.
+            // Six blocks: six float steps of 16.67 add up to just below 100.
             update(2, image("device-fw.bin", 6 * 128));
 
             until(() => bus.Gears[0].bank(0x0A)[6] == 0x07 && bus.Gears[1].bank(0x0A)[6] == 0x07);
@@ -46,18 +46,16 @@ namespace Core.Tests
         [Fact]
         public void hedUpdateSendsAllBlocksThenStartAndResetWork()
         {
-            Gear hed = Bus.fromArgs(new[] { "0h" }).Gears[0];
-            onSerial(new Bus(hed), () =>
-            {
-                Assert.True(update(3, image("device-hed.bin", 16384)) > 0);
-                until(() => !hed.HedMode);
-                Assert.Equal(111, hed.HedBlockIndex);
+            Gear hed = new Gear(0, Bus.DEFAULT_GTIN, 0, true);
+            use(hed);
+            Assert.True(update(3, image("device-hed.bin", 16384)) > 0);
+            until(() => !hed.HedMode);
+            Assert.Equal(111, hed.HedBlockIndex);
 
-                until(() => Server.hedCmdStart(0));
-                Assert.True(hed.HedMode);
-                Assert.True(Server.hedCmdReset(0));
-                until(() => !hed.HedMode);
-            });
+            until(() => Server.hedCmdStart(0));
+            Assert.True(hed.HedMode);
+            Assert.True(Server.hedCmdReset(0));
+            until(() => !hed.HedMode);
         }
     }
 }

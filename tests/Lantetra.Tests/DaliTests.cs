@@ -18,7 +18,8 @@ namespace Lantetra.Tests
     internal static class BusBench
     {
         public static readonly ExeliqoCore Core = new ExeliqoCore();
-        private static readonly FileLink _link = new FileLink(new Bus(), ownFolder());
+        private static readonly Bus _bus = new Bus();
+        private static readonly FileLink _link = new FileLink(_bus, ownFolder());
         private static bool _connected = false;
 
         /// <summary>
@@ -33,11 +34,12 @@ namespace Lantetra.Tests
         }
 
         /// <summary>
-        /// Puts a fresh bus (default: gear at 0 and 1 and one without a short address) behind the link.
+        /// Puts the gear of a fresh bus (default: gear at 0 and 1 and one without a short address) behind the link.
         /// </summary>
         public static Bus use(Bus pBus = null)
         {
-            _link.Bus = pBus ?? Bus.fromArgs(new string[0]);
+            _bus.Gears.Clear();
+            _bus.Gears.AddRange((pBus ?? Bus.fromArgs(new string[0])).Gears);
             if (!_connected)
             {
                 Core.setCommunicator(CommunicatorType.FILE_STREAM, null);
@@ -49,7 +51,7 @@ namespace Lantetra.Tests
                 }
                 _connected = true;
             }
-            return _link.Bus;
+            return _bus;
         }
     }
 

@@ -1,4 +1,3 @@
-using lantetra.lib.controller;
 using lantetra.lib.db_manager;
 using lantetra.lib.ecg_setting;
 using lantetra.lib.enums;
@@ -10,42 +9,10 @@ using Xunit;
 namespace Lantetra.Tests
 {
     /// <summary>
-    /// Login, user backend and device lookup against databases built from 001_lantetra/src/db/*.sql.
+    /// Device lookup against databases built from 001_lantetra/src/db/*.sql.
     /// </summary>
     public class DbTests
     {
-        [Fact]
-        public void SeededUsersLogInWithTheirRoles()
-        {
-            Controller controller = new Controller(TestDatabase.open());
-            Assert.Equal(UserLevel.ADMIN, controller.getUserLevel(controller.login("admin", "password", false)));
-            Assert.Equal(UserLevel.ENGINEERING, controller.getUserLevel(controller.login("engineer", "engineer", false)));
-            Assert.Equal(UserLevel.PRODUCTION, controller.getUserLevel(controller.login("production", "production", false)));
-        }
-
-        [Fact]
-        public void WrongPasswordIsRefused()
-        {
-            Controller controller = new Controller(TestDatabase.open());
-            Assert.Equal(0u, controller.login("engineer", "password", false));
-        }
-
-        [Fact]
-        public void CreatedUserLogsInUntilDeleted()
-        {
-            Controller controller = new Controller(TestDatabase.open());
-            Assert.True(controller.createUser("tester", "secret", "Test", "User", 3));
-            uint id = controller.login("tester", "secret", false);
-            Assert.Equal(UserLevel.PRODUCTION, controller.getUserLevel(id));
-
-            Assert.True(controller.editUser(id, "tester2", "other", "Test", "User", 2));
-            Assert.Equal(0u, controller.login("tester2", "secret", false));
-            Assert.Equal(UserLevel.ENGINEERING, controller.getUserLevel(controller.login("tester2", "other", false)));
-
-            Assert.True(controller.deleteUser(id));
-            Assert.Equal(0u, controller.login("tester2", "other", false));
-        }
-
         [Fact]
         public void SeededGearResolvesToTypeAWithDefaultsAndUnlockKey()
         {

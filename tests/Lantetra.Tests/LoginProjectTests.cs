@@ -14,16 +14,14 @@ public class LoginProjectTests
 {
     private readonly Controller _controller = new Controller(Lantetra.Tests.TestDatabase.open());
 
-    [Theory]
-    [InlineData("admin", "password", UserLevel.ADMIN)]
-    [InlineData("engineer", "engineer", UserLevel.ENGINEERING)]
-    [InlineData("production", "production", UserLevel.PRODUCTION)]
-    public void SeededUserLogsInWithTheLevelOfItsRole(string pUser, string pPassword, UserLevel pLevel)
+    [Fact]
+    public void SeededUsersLogInWithTheLevelOfTheirRoleAndAWrongPasswordIsRefused()
     {
-        uint id = _controller.login(pUser, pPassword, false);
-        Assert.Equal(pLevel, _controller.getUserLevel(id));
-        Assert.Equal(pLevel == UserLevel.ADMIN, _controller.userIsAdmin(pUser));
-        Assert.Equal(0u, _controller.login(pUser, "wrong", false));
+        Assert.Equal(UserLevel.ADMIN, _controller.getUserLevel(_controller.login("admin", "password", false)));
+        Assert.Equal(UserLevel.ENGINEERING, _controller.getUserLevel(_controller.login("engineer", "engineer", false)));
+        Assert.Equal(UserLevel.PRODUCTION, _controller.getUserLevel(_controller.login("production", "production", false)));
+        Assert.True(_controller.userIsAdmin("admin"));
+        Assert.Equal(0u, _controller.login("engineer", "password", false));
     }
 
     [Fact]

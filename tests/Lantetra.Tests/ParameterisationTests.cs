@@ -18,15 +18,15 @@ namespace Lantetra.Tests
     /// </summary>
     public class ParameterisationTests
     {
-        private static EcgController seededEcg()
+        private static EcgController seededEcg(uint pEcgId = 1)
         {
             var db = TestDatabase.open();
             var c = (EcgController)RuntimeHelpers.GetUninitializedObject(typeof(EcgController));
             void set(string pField, object pValue) => typeof(EcgController).GetField(pField, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, pValue);
             var devices = new DbDeviceManager(db);
             var configuration = new DbEcgConfigurationManager(db);
-            var project = new EcgProject { EcgId = 1, Firmware = devices.getFwVersionByString(1, "1.0") };
-            configuration.getEcgDefaultSettings(1, project.Firmware.ID).ForEach(project.addSetting);
+            var project = new EcgProject { EcgId = pEcgId, Firmware = devices.getFwVersionByString(pEcgId, "1.0") };
+            configuration.getEcgDefaultSettings(pEcgId, project.Firmware.ID).ForEach(project.addSetting);
             set("_dbDeviceManager", devices);
             set("_dbEcgConfigurationManager", configuration);
             set("_ecgProject", project);
@@ -38,10 +38,10 @@ namespace Lantetra.Tests
         {
             var c = seededEcg();
             var groups = c.getConfigurationGroups(0);
-            Assert.Equal(new[] { "cfg_output_current", "cfg_clo", "cfg_dimming_method", "cfg_recovery_function", "cfg_temperature", "cfg_parameter_protection", "cfg_dc_detection" },
+            Assert.Equal(new[] { "cfg_output_current", "cfg_clo", "cfg_dimming_method", "cfg_recovery_function", "cfg_temperature", "cfg_dc_detection" },
                          groups.Select(g => g.ResourceSymbol));
             var kinds = groups.SelectMany(g => c.getEcgDefaultSettingsByGroupId(g.ID)).Select(s => (SettingUiTypes)s.SettingUiTypeId).Distinct().OrderBy(k => k);
-            Assert.Equal(new[] { SettingUiTypes.CHECKBOX, SettingUiTypes.SLIDER, SettingUiTypes.PASSWORD, SettingUiTypes.PARAMETER_PROTECTION, SettingUiTypes.RADIO,
+            Assert.Equal(new[] { SettingUiTypes.CHECKBOX, SettingUiTypes.SLIDER, SettingUiTypes.RADIO,
                                  SettingUiTypes.GRAPH_TEMPERATURE, SettingUiTypes.GRAPH_CLO, SettingUiTypes.SLIDER_DC_DETECTION, SettingUiTypes.CHECKBOX_DC_DETECTION, SettingUiTypes.COMBOBOX }, kinds);
 
             EcgSetting current = Assert.Single(c.getEcgDefaultSettingsByGroupId(1));
@@ -52,9 +52,18 @@ namespace Lantetra.Tests
             Assert.Equal(new[] { 0, 1, 2 }, c.getEcgSettingOptions(method).Select(o => o.Value));
             Assert.Equal("text_dimming_method_amplitude", c.getEcgSettingOptionText(method));
 
+            Assert.False(c.hasFeatureParameterProtection());
+        }
+
+        [Fact]
+        public void TypeFDeviceHasParameterProtectionAndItsOutputCurrentLowByteFirst()
+        {
+            var c = seededEcg(2);
+            Assert.Equal(6u, c.getEcgTypeId());
             Assert.True(c.hasFeatureParameterProtection());
             Assert.Equal(new[] { (3, 9, 2, SettingUiTypes.PARAMETER_PROTECTION), (3, 11, 8, SettingUiTypes.PASSWORD) },
                          c.getEcgDefaultSettingsByGroupId(6).Select(s => ((int)s.MemBnkNum, (int)s.DataOffset, (int)s.DataLen, (SettingUiTypes)s.SettingUiTypeId)).OrderBy(t => t));
+            Assert.Equal(new byte[] { 0xF4, 0x01 }, c.getSetting(3, 0x15, 2).Values);
         }
 
         [Fact]

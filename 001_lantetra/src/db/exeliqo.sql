@@ -158,30 +158,27 @@ INSERT INTO exeliqo_ecg_configuration_groups (id, name, resource_symbol, parent_
   (4, 'Recovery function', 'cfg_recovery_function', 0, 4),
   (6, 'Parameter protection', 'cfg_parameter_protection', 0, 6);
 INSERT INTO exeliqo_rel_devices_configuration_groups (rel_devices_fw_versions_id, configuration_group_id)
-  VALUES (1, 1), (1, 2), (1, 3), (1, 4), (1, 6);
+  VALUES (1, 1), (1, 2), (1, 3), (1, 4);
 
--- Settings, all in bank 3 (offset, length): output current (0,2), lock bits (9,2),
--- password (11,8), CLO on/off (40,1), CLO graph (41,22), dimming method (63,1), recovery (64,1).
+-- Settings, all in bank 3 (offset, length): output current (0,2), CLO on/off (40,1),
+-- CLO graph (41,22), dimming method (63,1), recovery (64,1).
 INSERT INTO exeliqo_memory_bank_locations (id, memory_bank_number, memory_bank_data_offset, memory_bank_data_length) VALUES
-  (1, 3, 0, 2), (2, 3, 9, 2), (3, 3, 11, 8), (4, 3, 40, 1), (5, 3, 41, 22), (6, 3, 63, 1), (7, 3, 64, 1);
+  (1, 3, 0, 2), (4, 3, 40, 1), (5, 3, 41, 22), (6, 3, 63, 1), (7, 3, 64, 1);
 INSERT INTO exeliqo_rel_devices_memory_bank_locations
   (id, rel_devices_fw_versions_id, memory_bank_locations_id, configuration_group_id, unit, setting_ui_types_id, resource_symbol, is_multi_byte_value, ui_element_order) VALUES
   (1, 1, 1, 1, 'mA', 2, 'text_output_current', 1, 0),
-  (2, 1, 2, 6, '', 4, 'text_protect', 1, 0),
-  (3, 1, 3, 6, '', 3, 'text_password', 0, 1),
   (4, 1, 4, 2, '', 1, 'text_clo_on_off', 0, 1),
   (5, 1, 5, 2, '', 7, 'text_led_degradation', 0, 0),
   (6, 1, 6, 3, '', 14, 'text_dimming_method', 0, 0),
   (7, 1, 7, 4, '', 5, 'text_recovery_function', 0, 0);
 
 INSERT INTO exeliqo_ecg_configuration_min_max_values (rel_devices_memory_bank_locations_id, min_value, max_value) VALUES
-  (1, 100, 700), (2, 0, 65535), (4, 0, 1), (5, 0, 200), (6, 0, 2), (7, 0, 1);
+  (1, 100, 700), (4, 0, 1), (5, 0, 200), (6, 0, 2), (7, 0, 1);
 
--- Defaults: 500 mA = 0x01F4; lock bits 0000 (nothing locked); password none (read as 8 zero
--- bytes); CLO off; CLO graph points (x, y) = (0,0), (20,2) ... (200,20); amplitude; recovery on.
+-- Defaults: 500 mA = 0x01F4; CLO off; CLO graph points (x, y) = (0,0), (20,2) ... (200,20);
+-- amplitude; recovery on.
 INSERT INTO exeliqo_ecg_configuration_default_values (rel_devices_memory_bank_locations_id, value, value_order) VALUES
   (1, 244, 0), (1, 1, 1),
-  (2, 0, 0), (2, 0, 1),
   (4, 0, 0),
   (5, 0, 21), (5, 0, 20), (5, 20, 19), (5, 2, 18), (5, 40, 17), (5, 4, 16), (5, 60, 15), (5, 6, 14),
   (5, 80, 13), (5, 8, 12), (5, 100, 11), (5, 10, 10), (5, 120, 9), (5, 12, 8), (5, 140, 7), (5, 14, 6),
@@ -197,8 +194,8 @@ INSERT INTO exeliqo_setting_options (rel_devices_memory_bank_locations_id, resou
   (7, 'text_inactive', 0, 2);
 
 -- Temperature derating (switch (3,15,1), curve (3,17,22)) and DC detection (switch (3,10,1) for
--- level (3,11,1) and lock (3,12,1)): the type A views hard-wire these addresses, which overlap the
--- lock bits and password of group 6, so all stay 0 (bytes without default rows read as 0).
+-- level (3,11,1) and lock (3,12,1)): the type A views hard-wire these addresses; all stay 0
+-- (bytes without default rows read as 0).
 INSERT INTO exeliqo_ecg_configuration_groups (id, name, resource_symbol, parent_id, group_order) VALUES
   (5, 'Temperature', 'cfg_temperature', 0, 5),
   (7, 'DC detection', 'cfg_dc_detection', 0, 7);
@@ -220,3 +217,28 @@ INSERT INTO exeliqo_ecg_configuration_min_max_values (rel_devices_memory_bank_lo
 
 INSERT INTO velrobex_ecg_monitors (id, name, data_unit, memory_bank_number, memory_bank_data_offset, memory_bank_data_length, rel_devices_fw_versions_id, value_transformers_id)
   VALUES (1, 'Temperature', '°C', 2, 20, 1, 1, 2);
+
+-- One type F gear: GTIN 04 06 04 12 34 57, firmware "1.0", little endian (label F reads the
+-- output current low byte first). Write protocol F puts lock bits (3,9,2) and password (3,11,8)
+-- into its header, so parameter protection (group 6) belongs to this type, not to type A.
+INSERT INTO exeliqo_devices (id, name, order_number, gtin0, gtin1, gtin2, gtin3, gtin4, gtin5, endianness_id)
+  VALUES (2, 'ECG type F 700 mA', 1002, 4, 6, 4, 18, 52, 87, 2);
+INSERT INTO exeliqo_rel_devices_fw_versions (id, device_id, fw_version_id, ecg_types_id) VALUES (2, 2, 1, 6);
+INSERT INTO exeliqo_ecg_memory_bank_unlock_keys (id, memory_bank_number, rel_devices_fw_versions_id, unlock_byte_H, unlock_byte_M, unlock_byte_L)
+  VALUES (3, 3, 2, 0, 0, 85), (4, 4, 2, 0, 0, 85);
+INSERT INTO exeliqo_rel_devices_configuration_groups (rel_devices_fw_versions_id, configuration_group_id)
+  VALUES (2, 1), (2, 6);
+-- Lock bits (9,2), password (11,8), output current (0x15,2).
+INSERT INTO exeliqo_memory_bank_locations (id, memory_bank_number, memory_bank_data_offset, memory_bank_data_length) VALUES
+  (2, 3, 9, 2), (3, 3, 11, 8), (13, 3, 21, 2);
+INSERT INTO exeliqo_rel_devices_memory_bank_locations
+  (id, rel_devices_fw_versions_id, memory_bank_locations_id, configuration_group_id, unit, setting_ui_types_id, resource_symbol, is_multi_byte_value, ui_element_order) VALUES
+  (2, 2, 2, 6, '', 4, 'text_protect', 1, 0),
+  (3, 2, 3, 6, '', 3, 'text_password', 0, 1),
+  (13, 2, 13, 1, 'mA', 2, 'text_output_current', 1, 0);
+INSERT INTO exeliqo_ecg_configuration_min_max_values (rel_devices_memory_bank_locations_id, min_value, max_value) VALUES
+  (2, 0, 65535), (13, 100, 700);
+-- Defaults: lock bits 0000 (nothing locked); password none (read as 8 zero bytes); 500 mA.
+INSERT INTO exeliqo_ecg_configuration_default_values (rel_devices_memory_bank_locations_id, value, value_order) VALUES
+  (2, 0, 0), (2, 0, 1),
+  (13, 244, 0), (13, 1, 1);

@@ -230,7 +230,7 @@ namespace _exeliqo.lib.core
         /// <param name="pData">Payload</param>
         protected override void sendCommandIgnoreAnswer(EExeliqoCommands pId, byte[] pData = null)
         {
-            addCommandToQueue(pId, pData, _callbackHandler);
+            addCommandToQueue(pId, pData, null);
         }
 
         /// <summary>

@@ -89,9 +89,9 @@ namespace _velrobex.lib.file_buffer
                     bufferWriter.WriteLine(line);
                     bufferWriter.Flush();
 
-                    // Position advances by line length plus two for CRLF; this holds only while
+                    // Position advances by line length plus the newline; this holds only while
                     // every character encodes as one byte.
-                    _writePos += line.Length + 2;
+                    _writePos += line.Length + Environment.NewLine.Length;
                 }
             }
             else
