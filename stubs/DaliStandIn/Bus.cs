@@ -22,7 +22,8 @@ namespace DaliStandIn
 
         /// <summary>
         /// Gear from arguments: a short address 0..63 or "-" for none, "h" appended for a HED
-        /// gear. No arguments give gear at 0 and 1 and one without a short address.
+        /// gear, ":" and 12 hex digits for another GTIN. No arguments give gear at 0 and 1 and one
+        /// without a short address.
         /// </summary>
         public static Bus fromArgs(IEnumerable<string> pArgs)
         {
@@ -34,8 +35,10 @@ namespace DaliStandIn
             Bus bus = new Bus();
             foreach (string s in specs)
             {
-                string a = s.TrimEnd('h');
-                bus.Gears.Add(new Gear(a == "-" ? Gear.NO_ADDRESS : byte.Parse(a), DEFAULT_GTIN, (byte)bus.Gears.Count, s.EndsWith("h")));
+                string[] parts = s.Split(':');
+                string a = parts[0].TrimEnd('h');
+                byte[] gtin = parts.Length > 1 ? Convert.FromHexString(parts[1]) : DEFAULT_GTIN;
+                bus.Gears.Add(new Gear(a == "-" ? Gear.NO_ADDRESS : byte.Parse(a), gtin, (byte)bus.Gears.Count, parts[0].EndsWith("h")));
             }
             return bus;
         }
@@ -80,7 +83,7 @@ namespace DaliStandIn
                 {
                     SearchAddress = (SearchAddress & ~(0xFFu << shift)) | ((uint)pData << shift);
                 }
-                foreach (Gear g in Gears)
+                foreach (Gear g in Gears.Where(g => !g.Restarting))
                 {
                     replies.Add(special(g, pAddress, pData));
                 }
@@ -88,7 +91,7 @@ namespace DaliStandIn
             else
             {
                 bool single = pAddress < 0x80;
-                foreach (Gear g in Gears)
+                foreach (Gear g in Gears.Where(g => !g.Restarting))
                 {
                     if (targeted(g, pAddress))
                     {
@@ -109,7 +112,11 @@ namespace DaliStandIn
             {
                 return pGear.ShortAddress == Gear.NO_ADDRESS;
             }
-            return pAddress < 0x80 && pGear.ShortAddress == (pAddress >> 1);
+            if (pAddress >= 0x80)
+            {
+                return pAddress < 0xA0 && (pGear.Groups >> ((pAddress >> 1) & 0x0F) & 1) == 1;
+            }
+            return pGear.ShortAddress == (pAddress >> 1);
         }
 
         private int special(Gear pGear, byte pAddress, byte pData)

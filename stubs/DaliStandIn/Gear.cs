@@ -1,6 +1,7 @@
 // Stands in for one DALI control gear (an ECG) on the bus behind the "BAG USB DALI Interface":
-// short and random address, initialise/withdraw, DTR0..2, level, write enable, memory banks,
-// the firmware-update handshake of protocols 1/2 (bank 0x0A) and, as a HED gear, protocol 3.
+// short and random address, initialise/withdraw, DTR0..2, level, groups, write enable, memory
+// banks, the restart after the configuration's execute command (bank 4, offset 0), the
+// firmware-update handshake of protocols 1/2 (bank 0x0A) and, as a HED gear, protocol 3.
 using System;
 
 namespace DaliStandIn
@@ -10,6 +11,9 @@ namespace DaliStandIn
         public const int NO_ANSWER = -1;
         public const byte NO_ADDRESS = 0xFF;
         private const byte BANK0_LAST_LOCATION = 0x1A;
+        // Short enough that a read 200 ms after the write (isValidEcg's retry) finds the gear again.
+        public const int RESTART_MS = 150;
+        private long _restartEnd;
 
         private readonly byte[][] _banks = new byte[256][];
 
@@ -39,6 +43,9 @@ namespace DaliStandIn
         public byte Level { get; set; }
         public bool WriteEnabled { get; set; }
         public byte Version { get; set; } = 0x08;
+        public ushort Groups { get; set; }
+        /// <summary>While restarting the gear hears and answers nothing; its memory is kept.</summary>
+        public bool Restarting => Environment.TickCount64 < _restartEnd;
         public bool Hed { get; }
         public bool HedMode { get; private set; }
         public byte HedBlockIndex { get; private set; }
@@ -73,6 +80,12 @@ namespace DaliStandIn
                 Level = pData == 0xFF ? Level : pData;
                 return NO_ANSWER;
             }
+            if (pData >= 0x60 && pData <= 0x7F)
+            {
+                int bit = 1 << (pData & 0x0F);
+                Groups = (ushort)(pData < 0x70 ? Groups | bit : Groups & ~bit);
+                return NO_ANSWER;
+            }
             switch (pData)
             {
                 case 0x00: Level = 0; break;
@@ -86,6 +99,8 @@ namespace DaliStandIn
                 case 0x98: return Dtr0;
                 case 0x9C: return Dtr1;
                 case 0x9D: return Dtr2;
+                case 0xC0: return Groups & 0xFF;
+                case 0xC1: return Groups >> 8;
                 case 0xC2: return (byte)(Random >> 16);
                 case 0xC3: return (byte)(Random >> 8);
                 case 0xC4: return (byte)Random;
@@ -152,7 +167,8 @@ namespace DaliStandIn
 
         /// <summary>
         /// WRITE MEMORY LOCATION (C7, with reply) and its no-reply form (C9). A write of 0x80 to
-        /// bank 0x0A offset 0xF4 triggers the update command, which reports OK (0x80) at 0xF6.
+        /// bank 0x0A offset 0xF4 triggers the update command, which reports OK (0x80) at 0xF6; the
+        /// execute command (0x01 to bank 4 offset 0) restarts the gear.
         /// </summary>
         public int writeMemory(byte pValue)
         {
@@ -166,6 +182,10 @@ namespace DaliStandIn
                     if (Dtr1 == 0x0A && Dtr0 == 0xF4 && pValue == 0x80)
                     {
                         mem[0xF6] = 0x80;
+                    }
+                    if (Dtr1 == 4 && Dtr0 == 0 && pValue == 0x01)
+                    {
+                        _restartEnd = Environment.TickCount64 + RESTART_MS;
                     }
                     answer = pValue;
                 }

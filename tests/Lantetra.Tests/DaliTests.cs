@@ -146,6 +146,20 @@ namespace Lantetra.Tests
         }
 
         [Fact]
+        public void deskReachesAGroupOnlyThroughItsMembers()
+        {
+            Bus bus = BusBench.use();
+
+            send(0x01, 0x03, 0x65);                     // A1 Add To Group 5 (sent twice)
+            send(0x00, 0x80 | 5 << 1, 77);              // G5 DAP 77
+            Assert.Equal(new byte[] { 0, 77, 0 }, bus.Gears.Select(g => g.Level).ToArray());
+            Assert.Equal(0x20, send(0x00, 0x80 | 5 << 1 | 1, 0xC0)[3]);   // G5 Query Groups 0-7
+
+            send(0x01, 0x03, 0x75);                     // A1 Remove From Group 5
+            Assert.Equal(0x00, send(0x00, 0x80 | 5 << 1 | 1, 0xC0)[2]);   // nobody in G5
+        }
+
+        [Fact]
         public void dt8ColourTemperatureLoadsDtr1AndDtr0WithTheMirekValue()
         {
             Bus bus = BusBench.use();

@@ -77,6 +77,20 @@ namespace Lantetra.Tests
         }
 
         [Fact]
+        public void factoryWriteProgramsTheGearAndSeesItRestart()
+        {
+            Gear gear = new Gear(3, Bus.DEFAULT_GTIN, 0);
+            BusBench.use(new Bus(gear));
+
+            // Erase, address one gear, identify it by GTIN, write broadcast, then see it drop off.
+            _programmer.writeConfiguration(ProgrammingMode.FACTORY, 0xFF, _controller.getEndianness(Bus.DEFAULT_GTIN));
+
+            Assert.Equal(new byte[] { 0x02, 0x58 }, gear.bank(3)[0..2]);
+            Assert.Equal(0x01, gear.bank(4)[0]);
+            Assert.Equal(Gear.NO_ADDRESS, gear.ShortAddress);
+        }
+
+        [Fact]
         public void writeWithNoGearAnsweringRaisesWriteValueException()
         {
             BusBench.use(new Bus());
