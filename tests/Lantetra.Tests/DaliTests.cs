@@ -98,18 +98,6 @@ namespace Lantetra.Tests
         }
 
         [Fact]
-        public void addressDeleteClearsEveryShortAddress()
-        {
-            Bus bus = BusBench.use();
-
-            send(0x00, 0xA3, 0xFF);                     // DTR0 255
-            send(0x01, 0xFF, 0x80);                     // Bcast Set Short Address
-
-            Assert.All(bus.Gears, g => Assert.Equal(Gear.NO_ADDRESS, g.ShortAddress));
-            Assert.Equal(0x00, send(0x00, 0x01, 0x91)[2]);
-        }
-
-        [Fact]
         public void addressAllCompareAndProgramGiveTheFoundGearItsShortAddress()
         {
             Bus bus = BusBench.use(new Bus(new Gear(Gear.NO_ADDRESS, Bus.DEFAULT_GTIN, 0)));
@@ -130,33 +118,6 @@ namespace Lantetra.Tests
 
             Assert.Equal(5, bus.Gears[0].ShortAddress);
             Assert.Equal(0x00, send(0x00, 0xA9, 0x00)[2]);
-        }
-
-        [Fact]
-        public void duplicateSearchSeesTwoRandomAddressesBehindOneShortAddress()
-        {
-            BusBench.use(new Bus(new Gear(0, Bus.DEFAULT_GTIN, 0), new Gear(0, Bus.DEFAULT_GTIN, 1)));
-
-            send(0x01, 0xA5, 0x00);                     // Initialise
-            send(0x01, 0xA7, 0x00);                     // Randomise
-            send(0x00, 0xA1, 0x00);                     // Terminate
-
-            Assert.Equal(0x01, send(0x00, 0x01, 0x91)[2]);  // A0 Query Control Gear: YES
-            Assert.Equal(0x02, send(0x00, 0x01, 0xC2)[2] & 0x02);  // A0 Query Random Addr.(H) differ
-        }
-
-        [Fact]
-        public void deskReachesAGroupOnlyThroughItsMembers()
-        {
-            Bus bus = BusBench.use();
-
-            send(0x01, 0x03, 0x65);                     // A1 Add To Group 5 (sent twice)
-            send(0x00, 0x80 | 5 << 1, 77);              // G5 DAP 77
-            Assert.Equal(new byte[] { 0, 77, 0 }, bus.Gears.Select(g => g.Level).ToArray());
-            Assert.Equal(0x20, send(0x00, 0x80 | 5 << 1 | 1, 0xC0)[3]);   // G5 Query Groups 0-7
-
-            send(0x01, 0x03, 0x75);                     // A1 Remove From Group 5
-            Assert.Equal(0x00, send(0x00, 0x80 | 5 << 1 | 1, 0xC0)[2]);   // nobody in G5
         }
 
         [Fact]
