@@ -14,8 +14,9 @@ namespace Core.Tests
         {
             Bus bus = use();
             Server.sendMemoryBankUnlockKey(0x12, 0x34, 0x56);
-            Assert.Equal(0x123456u, bus.SearchAddress);
             Assert.Equal(new byte[] { 0x01, 0x00 }, Server.run(CMD_EXELIQO_DALI_READ_MEMORY_LOCATION, 1, 0, 9, 2));
+            // The read's answer comes after every frame of the key has reached the bus.
+            Assert.Equal(0x123456u, bus.SearchAddress);
 
             Server.enableWriteMemory(1);
             Server.run(CMD_EXELIQO_DALI_DATA_TRANSFER_REGISTER_0, 0x10);

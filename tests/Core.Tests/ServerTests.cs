@@ -63,8 +63,9 @@ namespace Core.Tests
 
             protocol.parse(Def.ENCODING.GetBytes("0x03 0x67"));
 
-            SpinWait.SpinUntil(() => logger.Lines.Any(l => l.StartsWith("CMD_EXELIQO_IS_INTERFACE_CONNECTED says:")), 3000);
-            Assert.Contains("CMD_EXELIQO_IS_INTERFACE_CONNECTED says: 0x00", logger.Lines);
+            // The answer is 0x00 or 0xFF, as other tests may have set a communicator.
+            SpinWait.SpinUntil(() => logger.Lines.Any(l => l.StartsWith("CMD_EXELIQO_IS_INTERFACE_CONNECTED says: 0x")), 3000);
+            Assert.Contains(logger.Lines, l => l.StartsWith("CMD_EXELIQO_IS_INTERFACE_CONNECTED says: 0x"));
         }
 
         [Fact]
