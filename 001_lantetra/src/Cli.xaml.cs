@@ -65,10 +65,12 @@ namespace lantetra
 
             writeConfiguration();
 
-            // Every run ends here with code 0, so the hidden window does not keep the process alive
-            // after help or the port list. Failures have already exited inside writeConfiguration
-            // with their own codes.
-            Environment.Exit(0);
+            // After a programming run the process exits with code 0. Failures have already exited
+            // inside writeConfiguration with their own codes.
+            if (AppRegistry.getValue("projectfile") != null)
+            {
+                Environment.Exit(0);
+            }
 
         }
 

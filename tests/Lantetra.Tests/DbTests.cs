@@ -14,7 +14,7 @@ namespace Lantetra.Tests
     public class DbTests
     {
         [Fact]
-        public void SeededGearResolvesToTypeAWithDefaultsAndUnlockKey()
+        public void seededGearResolvesToTypeAWithDefaultsAndUnlockKey()
         {
             SQLiteConnection db = TestDatabase.open();
             DbDeviceManager devices = new DbDeviceManager(db);

@@ -34,7 +34,7 @@ namespace Lantetra.Tests
         }
 
         [Fact]
-        public void GroupsAndSettingsOfEveryKindComeFromTheSeed()
+        public void groupsAndSettingsOfEveryKindComeFromTheSeed()
         {
             var c = seededEcg();
             var groups = c.getConfigurationGroups(0);
@@ -56,7 +56,7 @@ namespace Lantetra.Tests
         }
 
         [Fact]
-        public void TypeFDeviceHasParameterProtectionAndItsOutputCurrentLowByteFirst()
+        public void typeFDeviceHasParameterProtectionAndItsOutputCurrentLowByteFirst()
         {
             var c = seededEcg(2);
             Assert.Equal(6u, c.getEcgTypeId());
@@ -67,7 +67,7 @@ namespace Lantetra.Tests
         }
 
         [Fact]
-        public void DcLevelSliderShowsPercentWithinItsSeededLimits()
+        public void dcLevelSliderShowsPercentWithinItsSeededLimits()
         {
             var c = seededEcg();
             EcgSetting level = c.getEcgDefaultSettingsByGroupId(7).Single(s => s.SettingUiTypeId == (uint)SettingUiTypes.SLIDER_DC_DETECTION);
@@ -79,7 +79,7 @@ namespace Lantetra.Tests
         }
 
         [Fact]
-        public void DcSettingsAreInactiveInTheOverviewWhileTheirSwitchIsOff()
+        public void dcSettingsAreInactiveInTheOverviewWhileTheirSwitchIsOff()
         {
             var c = seededEcg();
             EcgSetting level = c.getSetting(3, 11, 1);

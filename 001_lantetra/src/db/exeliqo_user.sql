@@ -11,7 +11,7 @@ CREATE TABLE velrobex_user_roles (
 -- default_language_id points at exeliqo_languages in exeliqo.db (no FK across files).
 CREATE TABLE velrobex_users (
   id INTEGER PRIMARY KEY,
-  username TEXT NOT NULL UNIQUE,
+  username TEXT NOT NULL,
   password TEXT NOT NULL DEFAULT '',
   forename TEXT NOT NULL DEFAULT '',
   surename TEXT NOT NULL DEFAULT '',

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Threading;
 using Selnorel.lib.protocol;
 using _velrobex.lib.enums;
@@ -23,6 +24,16 @@ namespace PipesClientTest
             else if (args.Length >= 1 && args[0] == "file")
             {
                 client.setCommunicator(CommunicatorType.FILE_STREAM);
+            }
+
+            // The server opens the new link on its connection thread (a pass every 100 ms, up to
+            // 500 ms for the port to open) and reports the old link's state until then.
+            Thread.Sleep(700);
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!client.isInterfaceConnected() && sw.ElapsedMilliseconds < 5000)
+            {
+                // Wait until interface is connected
+                Thread.Sleep(10);
             }
 
             Console.WriteLine("interface connected: " + client.isInterfaceConnected());

@@ -292,14 +292,14 @@ namespace lantetra.lib.project
 
         public void save( string pPath )
         {
-            // Cleared before serializing, so the saved file records the project as having no
-            // unsaved changes.
+            // Set before serializing, so the saved file records the project as saved once and as
+            // having no unsaved changes.
             _unsavedChanges = false;
+            SavedOnce = true;
             var settingsJson = JsonConvert.SerializeObject( this );
             AppRegistry.setValue( "PathSave", pPath );
             // pPath is joined by plain concatenation, so it must end with a directory separator.
             File.WriteAllText( pPath + ProjectFilename, settingsJson );
-            SavedOnce = true;
         }
 
         #region fields

@@ -70,7 +70,7 @@ namespace lantetra.uc.header
             // The view is stored in Tag as an int so the click handler can cast it back to View.
             _link.Button.Tag = (int)_link.View;
             Grid_Header.Children.Add(_link.Button);
-            // The init view's link is shown but disabled; all others navigate to their own view.
+            // A link bound to no view (VIEW_EMPTY) is shown but disabled; all others navigate to their own view.
             if (_link.View != View.VIEW_EMPTY)
             {
               _link.Button.assignButtonClickEventHandler(button_Breadcrumb_Click);

@@ -55,7 +55,6 @@ namespace lantetra.uc.content.dali
       Grid.SetColumn(_buttonSend,  4);
 
       _buttonSend.assignButtonClickEventHandler(DeskCommandSend_Click);
-      _buttonSend.Loaded += ButtonLiveTest_Loaded;
 
       Grid_Desk.Children.Add(_buttonSend);
 
