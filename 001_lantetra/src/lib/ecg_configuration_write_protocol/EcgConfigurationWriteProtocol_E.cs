@@ -4,15 +4,14 @@ using lantetra.lib.enums;
 
 using _velrobex.lib.enums;
 
-using System;
 using System.Collections.Generic;
 
 namespace lantetra.lib.ecg_configuration_write_protocol
 {
     // Bank 3 holds the settings at 0-27, the 4-byte GUID at 28 and a minus-sum checksum over
-    // bytes 0-31 at 32-33 (EcgLabel_E); there is no timestamp.
+    // bytes 0-31 at 32-33 (EcgLabel_E); there is no timestamp. The 4-byte GUID is made as F makes it.
     // 
-    class EcgConfigurationWriteProtocol_E : EcgConfigurationWriteProtocol
+    class EcgConfigurationWriteProtocol_E : EcgConfigurationWriteProtocol_F
     {
         // default constructor
         public EcgConfigurationWriteProtocol_E(EcgController pController)
@@ -21,35 +20,7 @@ namespace lantetra.lib.ecg_configuration_write_protocol
             _memoryBankNumberChecksum = 3;
             _memoryBankOffsetChecksum = 32;
 
-            _memoryBankNumberGuid = 3;
             _memoryBankOffsetGuid = 28;
-            _memoryBankLengthGuid = 4;
-
-            _memoryBankNumberExecuteCommand = 4;
-            _memoryBankOffsetExecuteCommand = 0;
-        }
-
-
-        // A 4-byte array containing the project code is returned; 0xFF bytes stand for "no project code".
-        protected override byte[] generateGuid()
-        {
-            string projectCode = _controller.getEcgProject().ProjectCode;
-            byte[] guid = new byte[] { 0xff, 0xff, 0xff, 0xff };
-
-            if (projectCode == string.Empty)
-            {
-                return guid;
-            }
-
-            try
-            {
-                guid = _velrobex.lib.utilities.Utilities.convertHexStringToByteArray(projectCode);
-            }
-            catch (Exception)
-            {
-            }
-
-            return guid;
         }
 
 
