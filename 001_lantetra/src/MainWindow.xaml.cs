@@ -57,7 +57,7 @@ namespace lantetra
             catch (Exception)
             {
                 MessageBox.Show("Database could not be found or opened!\n\n- Please close any application that may currently use the database!\n- If the problem still remains, consider to re-install VELROBEX!", getWindowTitle() + " - Database error");
-                this.Close();
+                this.Dispatcher.BeginInvoke(new Action(() => this.Close()));
             }
 
             this.Closing += new CancelEventHandler(handleCancelEvent);
