@@ -57,7 +57,9 @@ namespace lantetra
             _currentPassword = pPassword;
              
             init(pDbConnection);
-            handleLoginRequest();
+            RoutedEventHandler onLoaded = null;
+            onLoaded = (s, e) => { this.Loaded -= onLoaded; handleLoginRequest(); };
+            this.Loaded += onLoaded;
         }
 
         /// <summary>
@@ -104,7 +106,7 @@ namespace lantetra
 
         private void initLoginForm()
         {
-            if (defaultAdminUserExists())
+            if (String.IsNullOrEmpty(_currentUsername) && defaultAdminUserExists())
             {                    
                 this.textBox_Username.Text = "admin";
                 this.passwordBox_Password.Password = "password";
