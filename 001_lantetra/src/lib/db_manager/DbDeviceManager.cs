@@ -326,9 +326,9 @@ namespace lantetra.lib.db_manager
 
             if ( ( pEcgId != 0 ) && ( pFwVersionId != 0 ) )
             {
-                // The WHERE clause does not filter on memory_bank_number. Every key row of that
-                // device/firmware relation gets the same three bytes. If the relation does not
-                // exist, the subquery yields NULL, nothing matches, and the result is false.
+                // Only the key row of key.MemoryBankNumber in that device/firmware relation gets
+                // the three bytes. If the relation does not exist, the subquery yields NULL, nothing
+                // matches, and the result is false.
                 string sqlString = @"
                             UPDATE exeliqo_ecg_memory_bank_unlock_keys SET
                             unlock_byte_h=" + key.H + @",
@@ -336,10 +336,11 @@ namespace lantetra.lib.db_manager
                             unlock_byte_L=" + key.L + @"
                             WHERE
                             rel_devices_fw_versions_id
-                                =(SELECT id from exeliqo_rel_devices_fw_versions WHERE device_id=" + pEcgId + " and fw_version_id=" + pFwVersionId + @" LIMIT 1)";
+                                =(SELECT id from exeliqo_rel_devices_fw_versions WHERE device_id=" + pEcgId + " and fw_version_id=" + pFwVersionId + @" LIMIT 1)
+                            AND memory_bank_number=?";
 
                // query
-                SQLiteCommand command = _dbConnection.CreateCommand( sqlString );
+                SQLiteCommand command = _dbConnection.CreateCommand( sqlString, key.MemoryBankNumber );
                 // ExecuteNonQuery returns the number of changed rows, so true means at least one
                 // key row was updated.
                 result = (command.ExecuteNonQuery() > 0);
