@@ -112,7 +112,7 @@ namespace lantetra.lib.printer
                 t.IsBackground = true;
                 t.Start();
 
-                while (!t.IsAlive)
+                while (!t.IsAlive && (t.ThreadState & System.Threading.ThreadState.Stopped) == 0)
                     Thread.Sleep(1);
             }
         }
