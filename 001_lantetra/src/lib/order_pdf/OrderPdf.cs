@@ -81,7 +81,7 @@ namespace lantetra.lib.order_pdf
         FileStream _fs = new FileStream(pPath, FileMode.Create);
         PdfWriter _writer = PdfWriter.GetInstance(_doc, _fs);
 
-        String _imagePath = Directory.GetCurrentDirectory() + "/images/2017_OEM_EXELIQO_4c.jpg";
+        String _imagePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", "2017_OEM_EXELIQO_4c.jpg");
         Image _image = Image.GetInstance(_imagePath);
 
         // Page elements can only be added after Open, and the writer has to be attached before it.
@@ -174,7 +174,7 @@ namespace lantetra.lib.order_pdf
       {
         _group = new PdfPTable(new float[] { 0.05f, 0.95f });
 
-        String _imagePath = Directory.GetCurrentDirectory() + "/images/locked_black.png";
+        String _imagePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", "locked_black.png");
         Image _lockedImage = Image.GetInstance(_imagePath);
         _lockedImage.ScaleAbsolute(12f, 12f);
 

@@ -327,14 +327,14 @@ namespace lantetra.lib.project_overview
             };
 
             // The icon appears only when the group is locked and a valid password exists. The
-            // image path is built from the current working directory, not the application folder.
+            // image path is built from the application folder.
             if (pIsLocked == true && _password != string.Empty)
             {
                 Image passwordEnabledIcon = new Image();
 
                 var uri = new BitmapImage();
                 uri.BeginInit();
-                uri.UriSource = new Uri(System.IO.Directory.GetCurrentDirectory() + "/images/locked.png", UriKind.RelativeOrAbsolute);
+                uri.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", "locked.png"), UriKind.RelativeOrAbsolute);
                 uri.EndInit();
                 passwordEnabledIcon.Source = uri;
                 passwordEnabledIcon.Height = 12.0;
