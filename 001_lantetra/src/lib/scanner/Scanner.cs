@@ -26,7 +26,7 @@ namespace lantetra.lib.scanner
         private static EcgController _controller = null;
         private static State _state = State.IDLE;
 
-        protected delegate void dispatcherCallback();
+        private delegate void dispatcherCallback();
 
         public static void scanOrderPdf(EcgController pController, TextBox pTextBox)
         {
