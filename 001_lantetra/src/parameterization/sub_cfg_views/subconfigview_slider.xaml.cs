@@ -197,6 +197,11 @@ namespace lantetra.parameterization.sub_cfg_views
         /// </summary>
         protected void saveSettings()
         {
+            if (_setting == null || _setting.Values == null || _setting.Values.Count > 2)
+            {
+                return;
+            }
+
             int lValue = (int)Slider.Value;
 
             _transformator.backTransform(ref lValue);
