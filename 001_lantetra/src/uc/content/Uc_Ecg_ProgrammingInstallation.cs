@@ -109,6 +109,8 @@ namespace lantetra.uc.content
         /// </summary>
         private static string[] _progressSigns = { "|", "/", "-", "\\" };
         private static int _progressSignsLength = _progressSigns.Length;
+        // Passes in a row without progress after which the remaining addresses are given up.
+        private const int MAX_IDLE_PASSES = 10;
 
         /// <summary>
         /// Safe to call from worker threads: the text is set asynchronously on the UI dispatcher.
@@ -340,13 +342,17 @@ namespace lantetra.uc.content
         /// <summary>
         /// Repeats passes over the remaining addresses until each is removed. An address leaves the
         /// list when GTIN and firmware were read, or when no list item exists for it; a failed read
-        /// keeps it for the next pass, so a unit that never answers keeps this loop running.
+        /// keeps it for the next pass; MAX_IDLE_PASSES passes in a row that read nothing new and
+        /// remove nothing end the loop.
         /// </summary>
         private void updateDeviceInformation(List<byte> pAddresses)
         {
+            int idlePasses = 0;
             while (pAddresses.Count > 0)
             {
                 int i = 0;
+                int remainingBefore = pAddresses.Count;
+                bool fieldRead = false;
 
                 EcgProject pProject = _controller.getEcgProject();
                 
@@ -377,6 +383,7 @@ namespace lantetra.uc.content
                             if (gtin != null && gtin.Length == 6)
                             {
                                 item.Gtin = gtin;
+                                fieldRead = true;
                             }
                             else
                             {
@@ -408,6 +415,7 @@ namespace lantetra.uc.content
                             {
                                 // Two bytes become "major.minor", e.g. {2, 13} gives "2.13".
                                 item.Firmware = deviceFirmwareVersion[0] + "." + deviceFirmwareVersion[1];
+                                fieldRead = true;
                             }
                             else
                             {
@@ -447,6 +455,18 @@ namespace lantetra.uc.content
 
                     _controller.raiseNoIdleEvent();
                     Thread.Sleep(1);
+                }
+
+                if (!fieldRead && pAddresses.Count == remainingBefore)
+                {
+                    if (++idlePasses >= MAX_IDLE_PASSES)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    idlePasses = 0;
                 }
             }
 
