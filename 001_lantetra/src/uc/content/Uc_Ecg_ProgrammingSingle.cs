@@ -247,13 +247,16 @@ namespace lantetra.uc.content
 
                     bool seriesProgrammingCompleted = false;
                     // The text box can only be read on the UI thread; the wait is capped at 100
-                    // ms, and if it runs out the completion check is missed until the count
-                    // changes again.
-                    Dispatcher.BeginInvoke(new dispatcherCallback(() => 
+                    // ms, and if it runs out the completion check is repeated on the next loop.
+                    System.Windows.Threading.DispatcherOperationStatus checkStatus = Dispatcher.BeginInvoke(new dispatcherCallback(() => 
                     {
                         seriesProgrammingCompleted = _numProgrammedEcgs == Utilities.stringToPosInt(_textBoxNumDevices.Text);
                     })).Wait(new TimeSpan(0,0,0,0,100));
-                    if (seriesProgrammingCompleted)
+                    if (checkStatus != System.Windows.Threading.DispatcherOperationStatus.Completed)
+                    {
+                        numProgrammedEcgs_old = -1;
+                    }
+                    else if (seriesProgrammingCompleted)
                     {
                         seriesProgrammingCompletedEventHandler();
                     }
