@@ -488,6 +488,13 @@ namespace lantetra.uc.content.dali
           // Opcode 0x80 is written before SendeDtr is called because SendeDtr reads
           // SendeTelegramm[4] to choose the DTR encoding. In the other DTR cases SendeDtr runs
           // before byte 4 is set, so it sees a value other than 0x80 and sends the plain index.
+          // DTR0 = index*2+1 must fit in one byte, so indexes above 127 are refused.
+          if (DeskDTRComboBox.SelectedIndex > 127)
+          {
+            _controller.log("Set Short Address: DTR " + DeskDTRComboBox.SelectedIndex + " out of range");
+            _buttonSend.unlockButtonState();
+            return;
+          }
           SendeTelegramm[2] = 0x01; SendeTelegramm[4] = 0x80; SendeDtr();
           OptoByteText = " Set Short Address";                                                                        break;
         case 105:
