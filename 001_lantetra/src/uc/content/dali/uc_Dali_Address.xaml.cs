@@ -304,7 +304,8 @@ namespace lantetra.uc.content.dali
             {
                 ENDVALUE_MAX = 16777216;
                 STARTVALUE_MIN = 1;
-                // Dali_Adress is not reset here. It is taken from the query scan below.
+                // Dali_Adress starts at 0 and is then taken from the query scan below.
+                Dali_Adress = 0;
                 CurrentQuestionValue = 0;
 
                 // Byte 2 of the Initialise rows is 0xFF here, where the all-devices table uses
@@ -326,8 +327,7 @@ namespace lantetra.uc.content.dali
                 _controller.log(xAusgabe);
                 // Queries short addresses A0..A63 (command byte j * 2 + 1) so that new addresses
                 // continue after the highest one that answers. Example: if A5 is the last to
-                // answer, numbering starts at 6. If none answer, Dali_Adress keeps the value from
-                // an earlier run.
+                // answer, numbering starts at 6. If none answer, numbering starts at 0.
                 for (j = 0; j < 64; j++)
                 {
                     SendeTelegramm[3] = (byte)(j * 2 + 1);
