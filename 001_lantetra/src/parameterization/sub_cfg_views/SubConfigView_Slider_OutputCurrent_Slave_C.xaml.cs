@@ -18,10 +18,10 @@ namespace lantetra.parameterization.sub_cfg_views
         protected EcgSetting _masterSetting = null;
 
         /// <summary>
-        /// Static, so every instance shares one observer thread and one run flag.
+        /// Per instance, so each slider has its own observer thread and run flag.
         /// </summary>
-        private static bool _isObserving = false;
-        private static Thread _thObserveSettings = null;
+        private bool _isObserving = false;
+        private Thread _thObserveSettings = null;
 
         public SubConfigView_Slider_OutputCurrent_Slave_C(EcgController pController, byte pMemoryBankNumber, byte pMemoryBankDataOffset, byte pMemoryBankDataLength)
             : base(pController, pMemoryBankNumber, pMemoryBankDataOffset, pMemoryBankDataLength)

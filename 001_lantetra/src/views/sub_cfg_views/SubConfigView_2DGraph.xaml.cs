@@ -421,9 +421,15 @@ namespace lantetra.views.sub_cfg_views
 
                 //Selektiert den Punkt der bearbeitet werden soll
                 double valX = _tmpX;
-                // Finds the point by exact X equality with the old text. If the text was rounded,
-                // Find returns the default point at 0,0.
-                DataPoint point = _model.Points.Find((el) => el.X == valX);
+                // Finds the point whose shown X, transformed and rounded as in the table, equals the
+                // old text.
+                DataPoint point = _model.Points.Find((el) =>
+                {
+                    double x = el.X;
+                    _transformatorX.backTransform(ref x);
+                    _transformatorX.transform(ref x);
+                    return Math.Round(x, 1) == valX;
+                });
                 double screenX = _model.getAxisX().Transform(point.X);
                 double screenY = _model.getAxisY().Transform(point.Y);
                 mea.Position = new ScreenPoint(screenX, screenY);
@@ -471,6 +477,10 @@ namespace lantetra.views.sub_cfg_views
                     // selection.
                     OxyPlot_LineSeries_MouseMove(null, mea);
                     OxyPlot_LineSeries_MouseUp(null, null);                    
+                }
+                else
+                {
+                    OxyPlot_LineSeries_MouseUp(null, null);
                 }
             }
         }
@@ -553,7 +563,16 @@ namespace lantetra.views.sub_cfg_views
                     double valX = _tmpX;
 
                     //Selektiert den Punkt der bearbeitet werden soll
-                    DataPoint point = _model.Points.Find((el) => ((el.Y == _tmpY) && (el.X == valX)));
+                    DataPoint point = _model.Points.Find((el) =>
+                    {
+                        double x = el.X;
+                        double y = el.Y;
+                        _transformatorX.backTransform(ref x);
+                        _transformatorX.transform(ref x);
+                        _transformatorY.backTransform(ref y);
+                        _transformatorY.transform(ref y);
+                        return (Math.Round(x, 1) == valX) && (Math.Round(y, 1) == _tmpY);
+                    });
                     double screenX = _model.getAxisX().Transform(point.X);
                     double screenY = _model.getAxisY().Transform(point.Y);
                     dpsea.Position = new ScreenPoint(screenX, screenY);
@@ -567,6 +586,10 @@ namespace lantetra.views.sub_cfg_views
                         
                         dpsea.Position = new ScreenPoint(screenX, screenY);
                         OxyPlot_LineSeries_MouseMove(null, dpsea);
+                        OxyPlot_LineSeries_MouseUp(null, null);
+                    }
+                    else
+                    {
                         OxyPlot_LineSeries_MouseUp(null, null);
                     }
                 }
@@ -735,8 +758,8 @@ namespace lantetra.views.sub_cfg_views
         }
 
         //zum Thread: checkt, ob das Model geändert wurde und triggert dann eine Initialisierung
-        private static bool _isObservingModel = false;
-        private static Thread _thObserveModel = null;
+        private bool _isObservingModel = false;
+        private Thread _thObserveModel = null;
 
         /// <summary>
         /// Handler für das MouseDown-Event.

@@ -16,12 +16,11 @@ namespace lantetra.views.sub_cfg_views
         //-------------------------------------------------------------------------------------------
         // class attributes
         //-------------------------------------------------------------------------------------------
-        private static bool _isObserving = false;
+        private bool _isObserving = false;
         /// <summary>
-        /// Static, so the observer thread and its stop flag are shared by every instance of this
-        /// view; initialize on one instance stops the thread started by another.
+        /// Per instance: each view of this kind has its own observer thread and stop flag.
         /// </summary>
-        private static Thread _thObserveMode = null;
+        private Thread _thObserveMode = null;
 
         /// <summary>
         /// Setting of the currently selected mode; null until the observer has seen a mode from 1
@@ -237,7 +236,7 @@ namespace lantetra.views.sub_cfg_views
         public new void initialize()
         {
             // Stops any observer still running before a new one starts, so only one polls the
-            // static state at a time.
+            // state at a time.
             if ((_thObserveMode != null) && (_thObserveMode.IsAlive))
             {
                 _isObserving = false;

@@ -17,11 +17,10 @@ namespace lantetra.views.sub_cfg_views
     public abstract partial class SubConfigView_DimmingMethodGraph : UserControl, lantetra.lib.interfaces.IDestructable, lantetra.lib.interfaces.IInitializable
     {
         /// <summary>
-        /// Static like the thread below. All graph views share one observer, and initialize() on
-        /// any view stops the one started by another view.
+        /// Per instance like the thread below: each graph view has its own observer.
         /// </summary>
-        private static bool _isObservingModel = false;
-        private static Thread _thObserveModel = null;
+        private bool _isObservingModel = false;
+        private Thread _thObserveModel = null;
 
         protected delegate void dispatcherCallback();
 
@@ -256,8 +255,8 @@ namespace lantetra.views.sub_cfg_views
          */
         public void initialize()
         {
-            // Any running observer is stopped and waited for before the shared fields are
-            // replaced, so only one observer thread is ever running.
+            // Any running observer is stopped and waited for before the fields are
+            // replaced, so only one observer thread per view is ever running.
             if (_thObserveModel != null && _thObserveModel.IsAlive)
             {
                 _isObservingModel = false;
@@ -893,11 +892,10 @@ namespace lantetra.views.sub_cfg_views
         /// </summary>
         private const double MAX_ADDITIONAL_CURRENT = 50;
         /// <summary>
-        /// These are static, so every instance shares one flag and one thread. Calling initialize()
-        /// on a second instance stops the first instance's thread.
+        /// Per instance, so each model has its own flag and thread.
         /// </summary>
-        private static bool _isObserving = false;
-        private static Thread _thObserveSettings = null;
+        private bool _isObserving = false;
+        private Thread _thObserveSettings = null;
 
         protected lantetra.lib.ecg_setting.EcgSetting _outputCurrentSettingChannel1 = null,
                                                          _outputCurrentSettingChannel2 = null,
