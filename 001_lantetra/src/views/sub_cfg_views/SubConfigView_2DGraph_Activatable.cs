@@ -14,12 +14,12 @@ namespace lantetra.views.sub_cfg_views
         //-------------------------------------------------------------------------------------------
         // class attributes
         //-------------------------------------------------------------------------------------------
-        private static bool _isObserving = false;
+        private bool _isObserving = false;
         /// <summary>
-        /// Static: one observer thread and one stop flag are shared by all graph views of this
-        /// kind.
+        /// Per instance: each graph view of this kind has its own observer thread and stop
+        /// flag.
         /// </summary>
-        private static Thread _thObserveSettings = null;
+        private Thread _thObserveSettings = null;
 
         /// <summary>
         /// Single-byte switch; non-zero shows the graph and 0 greys it out.
@@ -123,7 +123,7 @@ namespace lantetra.views.sub_cfg_views
         {
             if ((_thObserveSettings != null) && (_thObserveSettings.IsAlive))
             {
-                // Stop the old shared observer before replacing it.
+                // Stop this view's old observer before replacing it.
                 _isObserving = false;
 
                 while (_thObserveSettings.IsAlive)
