@@ -269,12 +269,12 @@ namespace lantetra.views.sub_cfg_views
 
             // Works on a copy of the mode setting's values; the setting is replaced only when
             // every check has passed.
-            byte[] currentVals = _dummySetting.Values.ToArray();
+            byte[] currentVals = (_dummySetting != null) ? _dummySetting.Values.ToArray() : new byte[0];
 
             // The buffer must match the setting's declared length, hold two bytes per point and be
             // even in length; otherwise nothing is written. For example, 22 bytes allow at most 11
             // points.
-            if ((currentVals.Length == _dummySetting.DataLen) && (currentVals.Length >= (points.Count * 2)) && (currentVals.Length % 2 == 0))
+            if ((_dummySetting != null) && (currentVals.Length == _dummySetting.DataLen) && (currentVals.Length >= (points.Count * 2)) && (currentVals.Length % 2 == 0))
             {
                 int i = 0;
 
