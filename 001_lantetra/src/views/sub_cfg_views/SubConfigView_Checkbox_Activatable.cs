@@ -20,11 +20,11 @@ namespace lantetra.views.sub_cfg_views
         //-------------------------------------------------------------------------------------------
         // class attributes
         //-------------------------------------------------------------------------------------------
-        private static bool _isObserving = false;
+        private bool _isObserving = false;
         /// <summary>
-        /// Static, so all check-box instances share one observer thread and one stop flag.
+        /// Per instance, so each check box has its own observer thread and stop flag.
         /// </summary>
-        private static Thread _thObserveSettings = null;
+        private Thread _thObserveSettings = null;
 
         /// <summary>
         /// Subclasses assign this in init; while it is null the observer changes nothing.
@@ -95,7 +95,7 @@ namespace lantetra.views.sub_cfg_views
         //-------------------------------------------------------------------------------------------
         public void initialize()
         {
-            // Restarting stops the running observer first, so a single thread polls at any time.
+            // Restarting stops the running observer first, so a single thread per instance polls at any time.
             if ((_thObserveSettings != null) && (_thObserveSettings.IsAlive))
             {
                 _isObserving = false;
