@@ -22,11 +22,11 @@ namespace lantetra.views.sub_cfg_views
         //-------------------------------------------------------------------------------------------
         // class attributes
         //-------------------------------------------------------------------------------------------
-        private static bool _isObserving = false;
+        private bool _isObserving = false;
         /// <summary>
-        /// Static: every combo-box instance shares this thread and its stop flag.
+        /// Each combo-box instance has its own observer thread and stop flag.
         /// </summary>
-        private static Thread _thObserveSettings = null;
+        private Thread _thObserveSettings = null;
 
         protected EcgSetting _activateSetting = null;
 
