@@ -29,6 +29,7 @@ namespace PipesClientTest
 
         private System.Threading.Timer TimeoutTimer;
         private DateTime LastRead;
+        private readonly object _stateClaimLock = new object();
         private const int READ_TIMEOUT_IN_MS = 1000;
 
         private StreamString stream;
@@ -272,11 +273,14 @@ namespace PipesClientTest
         {
             byte[] rAnswer = null;
 
-            while (_state != EState.READY)
+            lock (_stateClaimLock)
             {
-                Thread.Sleep(1);
+                while (_state != EState.READY)
+                {
+                    Thread.Sleep(1);
+                }
+                _state = EState.WRITE;
             }
-            _state = EState.WRITE;
 
             try
             {
@@ -426,6 +430,7 @@ namespace PipesClientTest
         {
             PipeState state = new PipeState(client);
             _state = EState.BUSY;
+            client.LastRead = DateTime.Now;
             try
             {
                 initReadTimeout();
