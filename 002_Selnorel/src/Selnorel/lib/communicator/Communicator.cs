@@ -34,9 +34,16 @@ namespace Selnorel.lib.communicator
         {
             if (_receptionStatus == EDataReceptionStatus.ARMED)
             {
-                DataReceptionCallback cb = _callback; // store cb to local variable before setting it to null! otherwise a PC-LINT error could displayed ...
-                _callback = null; 
-                _receptionStatus = EDataReceptionStatus.TRIGGERED;
+                DataReceptionCallback cb = null;
+                lock (_lockState)
+                {
+                    if (_receptionStatus == EDataReceptionStatus.ARMED)
+                    {
+                        cb = _callback; // store cb to local variable before setting it to null! otherwise a PC-LINT error could displayed ...
+                        _callback = null; 
+                        _receptionStatus = EDataReceptionStatus.TRIGGERED;
+                    }
+                }
 
                 if (cb != null)
                 {
