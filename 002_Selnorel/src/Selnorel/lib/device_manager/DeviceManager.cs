@@ -206,7 +206,7 @@ namespace Selnorel.lib.device_manager
                 _scanDevicesThread.Start();
                 // Waits until the worker has started, so the running flags and progress seen by
                 // callers already belong to this run.
-                while (!_scanDevicesThread.IsAlive)
+                while (!_scanDevicesThread.IsAlive && (_scanDevicesThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
                 {
                     Thread.Sleep(1);
                 }
@@ -266,7 +266,7 @@ namespace Selnorel.lib.device_manager
                 _addressDevicesThread = new Thread(() => thSearch(pNum));
                 _addressDevicesThread.IsBackground = true;
                 _addressDevicesThread.Start();
-                while (!_addressDevicesThread.IsAlive)
+                while (!_addressDevicesThread.IsAlive && (_addressDevicesThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
                 {
                     Thread.Sleep(1);
                 }
