@@ -69,7 +69,7 @@ namespace Core.Tests
         }
 
         [Fact]
-        public void eipDropsFramesWithWrongCrcOrEndByte()
+        public void eipDropsFramesWithWrongCrcOrEndByteAndKeepsEachLinksParseState()
         {
             List<byte[]> received = new List<byte[]>();
             Eip eip = new Eip();
@@ -86,6 +86,19 @@ namespace Core.Tests
 
             eip.parse(good);
             Assert.Equal(new byte[] { 0x67, 0x01 }, Assert.Single(received));
+
+            // Two links whose frames arrive in halves, one after the other: each keeps its own parse state.
+            List<byte[]> otherReceived = new List<byte[]>();
+            Eip other = new Eip();
+            other.assignFrameReceivedEventHandler((cmd, payload) => otherReceived.Add(payload));
+            byte[] otherFrame = other.createFrame(0x03, new byte[] { 0x68 });
+            eip.parse(good.Take(3).ToArray());
+            other.parse(otherFrame.Take(3).ToArray());
+            eip.parse(good.Skip(3).ToArray());
+            other.parse(otherFrame.Skip(3).ToArray());
+            Assert.Equal(2, received.Count);
+            Assert.Equal(new byte[] { 0x67, 0x01 }, received[1]);
+            Assert.Equal(new byte[] { 0x68 }, Assert.Single(otherReceived));
         }
 
         [Fact]

@@ -39,20 +39,20 @@ namespace Selnorel.lib.protocol
         private const byte EIP_STOP_BYTE = 0x03;
 
         /// <summary>
-        /// Parser fields are static, so all Eip instances share one parse state and a frame split
-        /// across parse calls resumes where it stopped.
+        /// Parser fields belong to each Eip instance, so every instance keeps its own parse state
+        /// and a frame split across parse calls resumes where it stopped.
         /// </summary>
-        private static ushort _length = 0;
-        private static ushort _crc = 0;
-        private static byte _cmd = 0x00;
-        private static byte[] _payload = null;
-        private static byte[] _crcFrame = null;
+        private ushort _length = 0;
+        private ushort _crc = 0;
+        private byte _cmd = 0x00;
+        private byte[] _payload = null;
+        private byte[] _crcFrame = null;
 
         private static Logger _logger = new MuteLogger();
 
         private FrameReceivedEventHandler _frameReceivedEventHandler = null;
 
-        private static EState _state = EState.IDLE;
+        private EState _state = EState.IDLE;
 
         public Eip()
         {
