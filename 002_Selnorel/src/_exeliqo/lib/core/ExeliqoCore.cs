@@ -155,12 +155,12 @@ namespace _exeliqo.lib.core
 
         //**********************************
         /// <summary>
-        /// Busy wait until command queue is empty.
+        /// Busy wait until command queue is empty and no command is executing.
         /// </summary>
         public static void waitForEmptyCommandQueue()
         //**********************************
         {
-            while (commandQueue.Count > 0)
+            while (Interlocked.CompareExchange(ref pendingCommandCount, 0, 0) > 0)
             {
                 Thread.Sleep(10);
             }
@@ -174,6 +174,7 @@ namespace _exeliqo.lib.core
             // see a timeout.
             if (commandQueue.Count < NUM_MAX_COMMAND_QUEUE_ELEMENTS)
             {
+                Interlocked.Increment(ref pendingCommandCount);
                 commandQueue.Enqueue(new CommandQueueElement(pId, pData, pEventHandler));
             }
         }
@@ -192,25 +193,28 @@ namespace _exeliqo.lib.core
             // Blocking until the queue is empty keeps this request from being answered out of
             // turn, because the callback handler holds only one answer at a time. If another
             // thread enqueues between this wait and the enqueue below, that command runs first.
-            waitForEmptyCommandQueue(); //so that there are no pending commands in the queue
-                                        //
-                                        //      arm callbackHandler for trigger
-                                        //      enqueue element to be executed as next element
-                                        //      waitUntilCallbackTriggered
-                                        //
-            _callbackHandler.armCallbackTrigger();
-            // If the queue already holds 50 elements, the command is dropped without notice. The
-            // wait below then ends in a timeout and this method returns null.
-            addCommandToQueue(pId, pData, pEventHandler);
-            Boolean timeout = _callbackHandler.waitUntilCallbackTriggered();
-            if (!timeout)
+            lock (sendCommandLock)
             {
-                rxBytes = _callbackHandler.getAnswerFrame();
-            }
-            else
-            {
-                //Timeout; command did not get executed -> discard answer!
-                _callbackHandler.getAnswerFrame();
+                waitForEmptyCommandQueue(); //so that there are no pending commands in the queue
+                                            //
+                                            //      arm callbackHandler for trigger
+                                            //      enqueue element to be executed as next element
+                                            //      waitUntilCallbackTriggered
+                                            //
+                _callbackHandler.armCallbackTrigger();
+                // If the queue already holds 50 elements, the command is dropped without notice. The
+                // wait below then ends in a timeout and this method returns null.
+                addCommandToQueue(pId, pData, pEventHandler);
+                Boolean timeout = _callbackHandler.waitUntilCallbackTriggered();
+                if (!timeout)
+                {
+                    rxBytes = _callbackHandler.getAnswerFrame();
+                }
+                else
+                {
+                    //Timeout; command did not get executed -> discard answer!
+                    _callbackHandler.getAnswerFrame();
+                }
             }
 
             return (rxBytes);
@@ -259,7 +263,17 @@ namespace _exeliqo.lib.core
                     CommandQueueElement e;
                     if (commandQueue.TryDequeue(out e))
                     {
-                        executeCommand(e.id, e.data, e.eventHandler);
+                        try
+                        {
+                            executeCommand(e.id, e.data, e.eventHandler);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        finally
+                        {
+                            Interlocked.Decrement(ref pendingCommandCount);
+                        }
                     }
                     // The pause of CMD_SEND_INTERVAL_IN_MS (1 ms) between commands also keeps this
                     // loop from spinning at full CPU while idle.
@@ -1177,6 +1191,8 @@ namespace _exeliqo.lib.core
         /// dequeues.
         /// </summary>
         private static ConcurrentQueue<CommandQueueElement> commandQueue = new ConcurrentQueue<CommandQueueElement>();
+        private static int pendingCommandCount = 0;
+        private static readonly object sendCommandLock = new object();
         private static List<Command> _commands = new List<Command>();
 
         //**********************************
