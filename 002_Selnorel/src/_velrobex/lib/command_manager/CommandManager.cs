@@ -174,6 +174,7 @@ namespace _velrobex.lib.command_manager
 
             private static string _accessKey = string.Empty;
             private static string _restorationAccessKey = string.Empty;
+            private static readonly object _lockAccessSync = new object();
 
             private static Logger _logger = new MuteLogger();
 
@@ -319,16 +320,19 @@ namespace _velrobex.lib.command_manager
             private static string lockAccess()
             {
                 string result = null;
-                if (!isLocked())
+                lock (_lockAccessSync)
                 {
-                    _accessState = AccessState.LOCKED;
-                    result = generateKey();
-                    _accessKey = result;
-                    _logger.log("Key generated");
-                }
-                else
-                {
-                    _logger.log("Access still locked");
+                    if (!isLocked())
+                    {
+                        _accessState = AccessState.LOCKED;
+                        result = generateKey();
+                        _accessKey = result;
+                        _logger.log("Key generated");
+                    }
+                    else
+                    {
+                        _logger.log("Access still locked");
+                    }
                 }
                 return result;
             }
@@ -935,7 +939,7 @@ namespace _velrobex.lib.command_manager
         /* _velrobex low-level commands */
         public static bool writeMemoryLocation(byte pAddress, byte pDtr1, byte pDtr0, byte pValue, string pKey, _exel_t pDaliEdition = _exel_t.DALI_II)
         {
-            bool result = true;
+            bool result = false;
             dali_Terminate(pKey);
             if (selectMemoryBank(pAddress, pDtr1, pDtr0, pKey) == true)
             {
@@ -958,6 +962,7 @@ namespace _velrobex.lib.command_manager
                 else if(pAddress == 0xFF)
                 {
                     dali_WriteMemoryLocation(pValue, pKey);
+                    result = true;
                 }
                 else
                 {
