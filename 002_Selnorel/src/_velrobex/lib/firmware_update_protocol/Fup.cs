@@ -500,8 +500,8 @@ namespace _velrobex.lib.firmware_update_protocol
         {
             try
             {
-                // Does nothing when the device list is null or access cannot be obtained. The
-                // complete flag is cleared only after init succeeds.
+                // Only stops the key-manager thread when the device list is null or access cannot
+                // be obtained. The complete flag is cleared only after init succeeds.
                 if ((pDevices != null) && (init()))
                 {
                     _fwUpdateComplete = false;
@@ -510,6 +510,10 @@ namespace _velrobex.lib.firmware_update_protocol
                     _aborted = false;
                     executeUpdate(ref pDevices);
                     deinit();
+                }
+                else
+                {
+                    _threadKeyManagerIsRunning = false;
                 }
             }
             catch (Exception e)
