@@ -86,8 +86,8 @@ namespace _velrobex.lib.firmware_update_protocol
             foreach (byte b in data)
             {
                 // On broadcast, only 0x00 bytes are sent to each device individually with an
-                // acknowledge; a device's first failure flags it and stops that device loop for
-                // this byte.
+                // acknowledge; a device's first failure flags it, and the remaining devices still
+                // get this byte.
                 if ((pAddress == CommandManager.HED_BROADCAST_ADDRESS) && (b == 0x00) && pDevices != null)
                 {
                     // For HED-devices, the 1st image data byte of data[1] needs an acknowledge for every device
@@ -100,7 +100,7 @@ namespace _velrobex.lib.firmware_update_protocol
                             if (!CommandManager.hed_sendFirmwareByte(dev.Address, b, _key))
                             {
                                 _validationError[dev.Address] = true;
-                                break;
+                                continue;
                             }
 
                             _progressWatchdog.feed();
