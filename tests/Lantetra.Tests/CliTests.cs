@@ -1,4 +1,4 @@
-// Command-line mode (issue 12): the help lists the options under the names App parses, and a
+// Command-line mode: the help lists the options under the names App parses, and a
 // project file is written as Cli does it (EcgProgrammer, single mode) through the core into the
 // stand-in gear. Cli itself is a WPF window; its waits and exit codes are not run here.
 using System.Reflection;

@@ -1,4 +1,4 @@
-// DALI module (issue 11): the frames the desk, address, DT8 and info views hand to
+// DALI module: the frames the desk, address, DT8 and info views hand to
 // DaliController.sendBytes go through the core to the DaliStandIn bus on the file link, and the
 // answers are read by the views' rules (answer[1] == 2, bit 0/1 of answer[2], value in answer[3]).
 using System.Reflection;

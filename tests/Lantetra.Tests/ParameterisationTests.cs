@@ -12,7 +12,7 @@ using Xunit;
 namespace Lantetra.Tests
 {
     /// <summary>
-    /// Issue 7: what the configuration navigation, GrpCfgView and ProjectOverview ask the controller
+    /// What the configuration navigation, GrpCfgView and ProjectOverview ask the controller
     /// for, on the shipped seed. The controller is built without its WPF constructor; its project holds
     /// the seeded ECG with its default settings, as initEcgSettings fills it.
     /// </summary>

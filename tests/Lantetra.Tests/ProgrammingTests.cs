@@ -1,4 +1,4 @@
-// ECG programming (issue 8): EcgProgrammer and write protocol A put the seeded ECG's project into
+// ECG programming: EcgProgrammer and write protocol A put the seeded ECG's project into
 // the DaliStandIn gear through the core (BusBench), read it back and verify it.
 using System.Reflection;
 using System.Runtime.CompilerServices;
