@@ -14,7 +14,6 @@ using _velrobex.lib.command;
 using _velrobex.lib.communicator.factory;
 using _velrobex.lib.utilities;
 using _exeliqo.lib.watchdog;
-using _exel_t = _velrobex.lib.enums.DaliEdition;
 using _debug = System.Diagnostics.Debug;
 
 namespace _velrobex.lib.command_manager
@@ -817,8 +816,8 @@ namespace _velrobex.lib.command_manager
                     // The callback handler receives the answer through callbackFunc. The queue
                     // thread arms the communicator with it just before sending.
                     addCommandToQueue(pFrame, _callbackHandler.callbackFunc, pKey);
-                    bool triggered = _callbackHandler.waitUntilCallbackTriggered();
-                    if (triggered == true)
+                    bool timedOut = _callbackHandler.waitUntilCallbackTriggered();
+                    if (timedOut)
                     {
                         Console.WriteLine("[cmd_mng] sendCommandReceiveFrame: callback trigger timed out");
                         // The pending answer is read and discarded, and the communicator is
@@ -869,8 +868,8 @@ namespace _velrobex.lib.command_manager
                 {
                     ElapsedTime.Restart();
                     addCommandToQueue(pId, pAddress, pData, _callbackHandler.callbackFunc, pKey);
-                    bool triggered = _callbackHandler.waitUntilCallbackTriggered();
-                    if (triggered == true)
+                    bool timedOut = _callbackHandler.waitUntilCallbackTriggered();
+                    if (timedOut)
                     {
                         Console.WriteLine("[cmd_mng] sendCommandReceiveFrame: callback trigger timed out");
                         _callbackHandler.getAnswerFrame();
@@ -937,7 +936,7 @@ namespace _velrobex.lib.command_manager
         }
 
         /* _velrobex low-level commands */
-        public static bool writeMemoryLocation(byte pAddress, byte pDtr1, byte pDtr0, byte pValue, string pKey, _exel_t pDaliEdition = _exel_t.DALI_II)
+        public static bool writeMemoryLocation(byte pAddress, byte pDtr1, byte pDtr0, byte pValue, string pKey, DaliEdition pDaliEdition = DaliEdition.DALI_II)
         {
             bool result = false;
             dali_Terminate(pKey);
