@@ -14,7 +14,6 @@ using _velrobex.lib.command;
 using _velrobex.lib.communicator.factory;
 using _velrobex.lib.utilities;
 using _exeliqo.lib.watchdog;
-using _debug = System.Diagnostics.Debug;
 
 namespace _velrobex.lib.command_manager
 {
@@ -361,7 +360,7 @@ namespace _velrobex.lib.command_manager
             registerCommands();
             constructTimer.Stop();
 
-            _debug.WriteLine("registering commands : " + constructTimer.ElapsedMilliseconds);
+            Debug.WriteLine("registering commands : " + constructTimer.ElapsedMilliseconds);
             constructTimer.Restart();
 
             Thread thConnectionManager = new Thread(thConnectionManager_WorkerFunc);
@@ -386,7 +385,7 @@ namespace _velrobex.lib.command_manager
             constructTimer.Stop();
 
 
-            _debug.WriteLine("creating threads : " + constructTimer.ElapsedMilliseconds);
+            Debug.WriteLine("creating threads : " + constructTimer.ElapsedMilliseconds);
         }
 
         /// <summary>
@@ -396,8 +395,6 @@ namespace _velrobex.lib.command_manager
         /// </summary>
         private static void thConnectionManager_WorkerFunc()
         {
-            Stopwatch connectionLossTimer = new Stopwatch();
-            connectionLossTimer.Start();
 
             while (true)
             {
@@ -411,7 +408,6 @@ namespace _velrobex.lib.command_manager
                             // close and reopen.
                             if (_connectionEstablished == true && _communicator.isOpen() == true)
                             {
-                                connectionLossTimer.Stop();
                             }
                             else
                             {
@@ -559,13 +555,13 @@ namespace _velrobex.lib.command_manager
         /// </summary>
         public static string requestAccess()
         {
-            int timeout = 0;
+            int retries = 0;
             string result = AccessManager.requestAccess();
-            while (result == null && timeout < 5)
+            while (result == null && retries < 5)
             {
                 Thread.Sleep(10);
                 result = AccessManager.requestAccess();
-                timeout++;
+                retries++;
             }
             return result;
         }
@@ -747,7 +743,7 @@ namespace _velrobex.lib.command_manager
                 _logger.log("Waiting for command answer...", drawOnScreen: true);
 
                 Communicator.EDataReceptionStatus receptionStatus = Communicator.EDataReceptionStatus.ARMED;
-                bool timeout = true;
+                bool waiting = true;
                 DateTime start = DateTime.UtcNow;
                 do
                 {
@@ -757,7 +753,7 @@ namespace _velrobex.lib.command_manager
                     receptionStatus = _communicator.getReceptionStatus();
                     // The loop ends as soon as the status leaves ARMED or 300 ms have passed,
                     // whichever comes first.
-                    timeout = receptionStatus == Communicator.EDataReceptionStatus.ARMED && (point - start).TotalMilliseconds < CMD_RESPONSE_TIMEOUT_IN_MS;
+                    waiting = receptionStatus == Communicator.EDataReceptionStatus.ARMED && (point - start).TotalMilliseconds < CMD_RESPONSE_TIMEOUT_IN_MS;
 
                     /*
                         The endless loop will be left, if :
@@ -765,7 +761,7 @@ namespace _velrobex.lib.command_manager
                             - the longest expected response-time has passed
                     */
                 }
-                while (timeout == true);
+                while (waiting == true);
 
                 _logger.log("Command answer received!", drawOnScreen: true);
 
@@ -801,8 +797,6 @@ namespace _velrobex.lib.command_manager
         /// </summary>
         public static byte[] sendCommandReceiveFrame(byte[] pFrame, string pKey = null)
         {
-            Stopwatch ElapsedTime = new Stopwatch();
-            ElapsedTime.Start();
 
             byte[] result = null;
             if (pKey != null && AccessManager.accessGranted(pKey))
@@ -812,7 +806,6 @@ namespace _velrobex.lib.command_manager
                 waitForEmptyCommandQueue();
                 if (_callbackHandler.armCallbackTrigger() == true)
                 {
-                    ElapsedTime.Restart();
                     // The callback handler receives the answer through callbackFunc. The queue
                     // thread arms the communicator with it just before sending.
                     addCommandToQueue(pFrame, _callbackHandler.callbackFunc, pKey);
@@ -857,8 +850,6 @@ namespace _velrobex.lib.command_manager
         /// </summary>
         public static byte[] sendCommandReceiveFrame(ECommands pId, byte pAddress = 0xFF, byte pData = 0xFF, string pKey = null)
         {
-            Stopwatch ElapsedTime = new Stopwatch();
-            ElapsedTime.Start();
 
             byte[] result = null;
             waitForEmptyCommandQueue();
@@ -866,7 +857,6 @@ namespace _velrobex.lib.command_manager
             {
                 if (_callbackHandler.armCallbackTrigger() == true)
                 {
-                    ElapsedTime.Restart();
                     addCommandToQueue(pId, pAddress, pData, _callbackHandler.callbackFunc, pKey);
                     bool timedOut = _callbackHandler.waitUntilCallbackTriggered();
                     if (timedOut)
@@ -917,9 +907,6 @@ namespace _velrobex.lib.command_manager
             {
                 _communicator.arm(pCallback);
 
-                Stopwatch x = new Stopwatch();
-                x.Start();
-                
                 _communicator.sendBytes(frame);
                 if (pollCommandAnswerStatus() == ECommandAnswerStatus.OK)
                 {
@@ -986,9 +973,6 @@ namespace _velrobex.lib.command_manager
                 byte localDtr0 = pDtr0;
                 byte localDtr1 = pDtr1;
 
-                Stopwatch measureExecutionTimer = new Stopwatch();
-                measureExecutionTimer.Start();
-
                 byte[] frame = null;
                 for (byte index = 0; index < pLength; index++)
                 {
@@ -1024,9 +1008,6 @@ namespace _velrobex.lib.command_manager
         // write pDtr0 and pDtr1, then read them back until they match
         public static bool selectMemoryBank(byte pAddress, byte pDtr1, byte pDtr0, string pKey = null)
         {
-            Stopwatch X = new Stopwatch();
-            X.Start();
-
             bool result = false;
             if (pAddress < 64)
             {
@@ -1149,12 +1130,12 @@ namespace _velrobex.lib.command_manager
         public static bool hed_sendBlockIndex(byte pAddress, byte pBlockIndex, string pKey = null)
         {
             bool result = false;
-            if (pAddress < 64)
+            if (pAddress < HED_NUM_MAX_DEVICES)
             {
                 byte[] answer = sendCommandReceiveFrame(ECommands.CMD_HED_SEND_BLOCK_INDEX, pAddress, pData: pBlockIndex, pKey: pKey);
                 result = FrameManager.validAnswerReceived(answer) && FrameManager.getDaliAnswerByte(answer) == pBlockIndex;
             }
-            else if(pAddress == 0xFF)
+            else if(pAddress == HED_BROADCAST_ADDRESS)
             {
                 sendCommandIgnoreAnswer(ECommands.CMD_HED_SEND_BLOCK_INDEX, pAddress, pData: pBlockIndex, pKey: pKey);
                 result = true;
@@ -1171,7 +1152,7 @@ namespace _velrobex.lib.command_manager
         {
             bool result = false;
             byte[] answer = null;
-            if (pData == 0x00 && pAddress < 64)
+            if (pData == 0x00 && pAddress < HED_NUM_MAX_DEVICES)
             {
                 answer = sendCommandReceiveFrame(ECommands.CMD_HED_SEND_FIRMWARE_BYTE, pAddress, pData: pData, pKey: pKey);
                 result = FrameManager.validAnswerReceived(answer) && FrameManager.getDaliAnswerByte(answer) == pData;
@@ -1190,12 +1171,12 @@ namespace _velrobex.lib.command_manager
         public static bool hed_sendStartCommand(byte pAddress, string pKey)
         {
             bool result = false;
-            if (pAddress < 64)
+            if (pAddress < HED_NUM_MAX_DEVICES)
             {
                 byte[] answer = sendCommandReceiveFrame(ECommands.CMD_HED_START, pAddress, pKey: pKey);
                 result = FrameManager.validAnswerReceived(answer) && FrameManager.getDaliAnswerByte(answer) == 0x00;
             }
-            else if (pAddress == 0xff)
+            else if (pAddress == HED_BROADCAST_ADDRESS)
             {
                 sendCommandIgnoreAnswer(ECommands.CMD_HED_START, pAddress, pKey: pKey);
                 result = true;
