@@ -161,22 +161,22 @@ namespace _exeliqo.lib.core
             bool success = false;
 
             // Fails without sending anything unless pGtin is exactly 6 bytes.
-            if (null != pGtin && 6 == pGtin.Length)
+            if (null != pGtin && Def.GTIN_LENGTH_IN_BYTES == pGtin.Length)
             {
                 // Reads 6 bytes at offset 3 of memory bank 0 and compares them with pGtin.
-                byte[] asma = this.readMemoryLocation(pAddress, 0, 3, 6); //! requires answer
+                byte[] read_gtin = this.readMemoryLocation(pAddress, 0, Def.GTIN_POS_IN_MEMORY_BANK_0, Def.GTIN_LENGTH_IN_BYTES); //! requires answer
 
-                if (null != asma)
+                if (null != read_gtin)
                 {
-                    int count_loaded_bytes = asma.Length;
+                    int count_loaded_bytes = read_gtin.Length;
                     // A short or long read counts as a mismatch.
-                    if (6 == count_loaded_bytes)
+                    if (Def.GTIN_LENGTH_IN_BYTES == count_loaded_bytes)
                     {
                         //! Compare and assign GTIN for that device!
                         success = true; //! assume everything would all right!
-                        for (int i = 0; i < 6; i++)
+                        for (int i = 0; i < Def.GTIN_LENGTH_IN_BYTES; i++)
                         {
-                            if (asma[i] != pGtin[i])
+                            if (read_gtin[i] != pGtin[i])
                             {
                                 success = false;
                                 break;
@@ -346,9 +346,9 @@ namespace _exeliqo.lib.core
 
         public virtual byte[] readDtr0(byte pAddress)
         {
-            byte[] read_dapter = sendCommandReceiveAnswer(EExeliqoCommands.CMD_EXELIQO_QUERY_CONTENT_DTR0, new byte[]{pAddress});
+            byte[] dtr0 = sendCommandReceiveAnswer(EExeliqoCommands.CMD_EXELIQO_QUERY_CONTENT_DTR0, new byte[]{pAddress});
 
-            return read_dapter;
+            return dtr0;
         }
 
         public virtual void writeDtr1(byte pValue)
@@ -386,7 +386,7 @@ namespace _exeliqo.lib.core
         /// </summary>
         public virtual void addressDevices(byte pNum = 0)
         {
-            if (pNum <= 64)
+            if (pNum <= Def.NUM_MAX_CONNECTED_ECGS)
             {
                 sendCommandIgnoreAnswer(EExeliqoCommands.CMD_EXELIQO_ADDRESS_DEVICES, new byte[]{ pNum});
             }
@@ -478,7 +478,7 @@ namespace _exeliqo.lib.core
         {
             bool success = false;
 
-            if (null != pGtin && 6 == pGtin.Length)
+            if (null != pGtin && Def.GTIN_LENGTH_IN_BYTES == pGtin.Length)
             {
                 byte[] value_array = new byte[]{pAddress, pGtin[0], pGtin[1],  pGtin[2],  pGtin[3],  pGtin[4], pGtin[5]};
 
@@ -589,16 +589,16 @@ namespace _exeliqo.lib.core
         /// </summary>
         public virtual byte getFirmwareUpdateProgressInPercent()
         {
-            byte num_connected_devices = 0x00;
+            byte progress_in_percent = 0x00;
             byte[] answer = sendCommandReceiveAnswer(EExeliqoCommands.CMD_EXELIQO_FIRMWARE_UPDATE_PROGRESS_IN_PERCENT, null);
 
             if (null != answer && answer.Length > 0)
             {
-                num_connected_devices = answer[0];
+                progress_in_percent = answer[0];
             }
 
 
-            return num_connected_devices;
+            return progress_in_percent;
         }
 
         /// <summary>
@@ -607,19 +607,19 @@ namespace _exeliqo.lib.core
         /// </summary>
         public virtual uint getFirmwareUpdateRemainingDurationInSeconds()
         {
-            uint num_connected_devices = 0x00;
+            uint remaining_duration_in_seconds = 0x00;
             byte[] answer = sendCommandReceiveAnswer(EExeliqoCommands.CMD_EXELIQO_FIRMWARE_UPDATE_REMAINING_DURATION_IN_SECONDS, null);
 
             if (null != answer)
             {
                 for (int i = 0; i < answer.Length && i < 4; i++)
                 {
-                    num_connected_devices |= (uint)(answer[i] << (8*i));
+                    remaining_duration_in_seconds |= (uint)(answer[i] << (8*i));
 
                 }
             }
 
-            return num_connected_devices;
+            return remaining_duration_in_seconds;
         }
     }
 }
