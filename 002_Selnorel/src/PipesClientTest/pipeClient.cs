@@ -179,10 +179,10 @@ namespace PipesClientTest
             if (_payload_t.Payload.Length>0)
             {
                 EExeliqoCommands id         = (EExeliqoCommands)(pCmd << 8 | _payload_t.Payload[0]);
-                Byte[]           callback   = new Byte[_payload_t.Payload.Length - 1];
+                Byte[]           answer     = new Byte[_payload_t.Payload.Length - 1];
 
-                Array.Copy(_payload_t.Payload, 1, callback, 0, callback.Length);
-                _callbackHandler.callbackFunc(id, callback);
+                Array.Copy(_payload_t.Payload, 1, answer, 0, answer.Length);
+                _callbackHandler.callbackFunc(id, answer);
             }
         }
 
@@ -508,7 +508,7 @@ namespace PipesClientTest
 
             if (ioStream.IsConnected)
             {
-                int len = (int)outBuffer.Length;
+                int len = outBuffer.Length;
                 // A frame longer than 65535 bytes is cut off. The return value is still the full
                 // length, not the count that was written.
                 if (len > UInt16.MaxValue)

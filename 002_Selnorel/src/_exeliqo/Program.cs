@@ -58,14 +58,14 @@ namespace _exeliqo
         /// </summary>
         static void setupConsoleServer()
         {
-            IExeliqoServer pipe_server = null;
+            IExeliqoServer console_server = null;
 
 
-         pipe_server = new ConsoleServer(new ConsoleIP());
-         pipe_server.assignLogger(new ConsoleLogger());
-         pipe_server.assignExecuteCommandEventHandler(_exeliqo.sendCommandIgnoreAnswer);
+         console_server = new ConsoleServer(new ConsoleIP());
+         console_server.assignLogger(new ConsoleLogger());
+         console_server.assignExecuteCommandEventHandler(_exeliqo.sendCommandIgnoreAnswer);
 
-                _serverManager.attachServer(pipe_server);
+                _serverManager.attachServer(console_server);
         }
     }
 }

@@ -57,9 +57,9 @@ namespace Selnorel.lib.callback_handler
         /// </summary>
         public bool armCallbackTrigger()
         {
-            bool success = waitUntilAnswerFetched();
+            bool timedOut = waitUntilAnswerFetched();
 
-            if(!success)
+            if(!timedOut)
             {
                 // The frame is cleared only after the state is ARMED; callbackFunc writes the
                 // frame only when ARMED.
@@ -67,7 +67,7 @@ namespace Selnorel.lib.callback_handler
                 _answerFrame = null;
             }
 
-            return !success;
+            return !timedOut;
         }
 
         /// <summary>

@@ -14,18 +14,18 @@ namespace Selnorel.lib.file_reader
             if (File.Exists(pFile))
             {
                 // Open the binary file
-                FileStream fileXO = new FileStream(pFile, FileMode.Open);
+                FileStream fileStream = new FileStream(pFile, FileMode.Open);
                 // ReadByte returns -1 at end of stream, which ends the loop.
-                int data = fileXO.ReadByte();
+                int data = fileStream.ReadByte();
 
                 // Read every byte and add to a list as long as EOF is not reached
                 while (!(data == END_OF_STREAM_FLAG))
                 {
                     _fileContent.Add((byte)data);
-                    data = fileXO.ReadByte();
+                    data = fileStream.ReadByte();
                 }
 
-                fileXO.Close();
+                fileStream.Close();
 
             }
             else

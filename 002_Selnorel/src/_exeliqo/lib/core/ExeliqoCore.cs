@@ -1099,8 +1099,8 @@ namespace _exeliqo.lib.core
                 {
                     // The three bytes form a big-endian 24-bit value; for example {0x12, 0x34,
                     // 0x56} gives 0x123456.
-                    UInt32 pSerial = (UInt32)((data[0] << 16) | (data[1] << 8) | (data[2]));
-                    CommandManager.sendMemoryBankUnlockKey(pSerial, key);
+                    UInt32 unlockKey = (UInt32)((data[0] << 16) | (data[1] << 8) | (data[2]));
+                    CommandManager.sendMemoryBankUnlockKey(unlockKey, key);
                     CommandManager.releaseAccess(key);
                 }
             }
@@ -1142,18 +1142,18 @@ namespace _exeliqo.lib.core
         {
             byte[] answer = new byte[1];
 
-            // The payload is seven bytes: a short address followed by a 6-byte serial in order.
+            // The payload is seven bytes: a short address followed by a 6-byte GTIN in order.
             // 0xFF means the entry was stored locally; no bus traffic happens.
             if ((data != null) && (data.Length == 7))
             {
-                byte[] serial = new byte[6];
-                serial[0] = data[1];
-                serial[1] = data[2];
-                serial[2] = data[3];
-                serial[3] = data[4];
-                serial[4] = data[5];
-                serial[5] = data[6];
-                _deviceManager.storeDevice(data[0], serial);
+                byte[] gtin = new byte[6];
+                gtin[0] = data[1];
+                gtin[1] = data[2];
+                gtin[2] = data[3];
+                gtin[3] = data[4];
+                gtin[4] = data[5];
+                gtin[5] = data[6];
+                _deviceManager.storeDevice(data[0], gtin);
                 answer[0] = 0xFF;
             }
 

@@ -185,7 +185,7 @@ namespace _velrobex.lib.firmware_update_protocol
             {
                 // If no frame has fed the watchdog for 30 s, the connection is dropped and access
                 // is re-acquired, blocking until init succeeds.
-                if ((_progressWatchdog.ElapsedMilliseconds) > (30 * 1000))    // seconds * 1000 = milliseconds
+                if ((_progressWatchdog.ElapsedMilliseconds) > (PROGRESS_TIMEOUT_IN_SECONDS * 1000))    // seconds * 1000 = milliseconds
                 {
                     CommandManager.closeConnection();
                     _logger.log("key manager watchdog timed out", 0xE2, true);
@@ -455,7 +455,7 @@ namespace _velrobex.lib.firmware_update_protocol
                         durationList.Enqueue(((double)duration / 1000.0));
                         double[] arrayOfMeasurements = durationList.ToArray();
                         Array.Sort(arrayOfMeasurements);
-                        double medianDurationInSeconds = Utilities.calcByteArrayMedian(arrayOfMeasurements);
+                        double medianDurationInSeconds = Utilities.calcMedian(arrayOfMeasurements);
                         // Remaining time = remaining frames * median frame time. For example, at
                         // 50% with a 12.5 delta and a 0.4 s median, that is 4 * 0.4 = 1.6 s.
                         double remainingDurationInSeconds = (float)((100.0 - progress) / progressDelta * medianDurationInSeconds);

@@ -266,17 +266,17 @@ namespace _velrobex.lib.firmware_update_protocol
             foreach (Device dev in pDevices)
             {
                 uint cnt = 0;
-                bool bRval = false;
+                bool selected = false;
 
                 do
                 {
                     System.Threading.Thread.Sleep(10);
-                    bRval = CommandManager.hed_selectProgramMemory(dev.Address, _key);
+                    selected = CommandManager.hed_selectProgramMemory(dev.Address, _key);
                     cnt++;
                 }
-                while (!bRval && cnt < 10);
+                while (!selected && cnt < 10);
 
-                if (!bRval)
+                if (!selected)
                 {
                     throw new Exception("Error select HED PROGRAM MEMORY command!");
                 }

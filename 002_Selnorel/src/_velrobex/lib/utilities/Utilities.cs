@@ -168,7 +168,7 @@ namespace _velrobex.lib.utilities
         /// Expects an already sorted array; for an empty array it returns 0. Even length averages
         /// the two middle values, so {1, 2, 3, 4} gives 2.5.
         /// </summary>
-        public static double calcByteArrayMedian(double[] pArray)
+        public static double calcMedian(double[] pArray)
         {
             double result = 0;
             int mid = 0;
