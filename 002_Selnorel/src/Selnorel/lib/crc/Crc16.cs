@@ -17,7 +17,7 @@ namespace Selnorel.lib.crc
             UInt32 crcDag = crcStart;
             for (int i = 0; i < bytes.Length; i++)
             {
-                crcDag ^= (UInt32)((UInt32)bytes[i] << 8);
+                crcDag ^= (UInt32)bytes[i] << 8;
                 for (byte j = 0; j < 8; ++j)
                 {
                     if ((crcDag & 0x8000) == 0x8000) //Bit 15 (0x8000) high?

@@ -209,7 +209,7 @@ namespace Selnorel.lib.protocol
 
             if (pBuffer.Count >= FRAME_LENGTH)
             {
-                int index = pBuffer.FindIndex(x => x == 0xAA);
+                int index = pBuffer.FindIndex(x => x == PREAMBLE_RECEIVE);
 
                 if (index != -1 && pBuffer.Count >= (index + FRAME_LENGTH))
                 {

@@ -343,7 +343,7 @@ namespace Selnorel.lib.server
         public bool sendBytes(Byte[] pData)
         {
             byte[] outBuffer = pData;
-            int len = (int)outBuffer.Length;
+            int len = outBuffer.Length;
             if (len > UInt16.MaxValue)
             {
                 len = (int)UInt16.MaxValue;
