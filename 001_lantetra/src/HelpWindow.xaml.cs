@@ -88,14 +88,14 @@ namespace lantetra
 
         private TextBlock getSubtitle(string pSubtitle)
         {
-            TextBlock txtbOverview = new TextBlock()
+            TextBlock txtbSubtitle = new TextBlock()
             {
                 TextDecorations = TextDecorations.Underline,
                 FontSize = 14,
                 Text = pSubtitle
             };
 
-            return txtbOverview;
+            return txtbSubtitle;
         }
 
         /// <summary>

@@ -1128,7 +1128,7 @@ namespace lantetra.lib.db_manager
         /// </summary>
         public ecg_configuration_group.EcgConfigurationGroup getConfigurationGroupById(UInt32 pGroupId, UInt32 pEcgId, UInt32 pFwVersionId)
         {
-            ecg_configuration_group.EcgConfigurationGroup setting = null;
+            ecg_configuration_group.EcgConfigurationGroup configurationGroup = null;
             if (pGroupId > 0 && pEcgId != 0 )
             {
                 String sql = @"
@@ -1157,15 +1157,15 @@ namespace lantetra.lib.db_manager
                 ";
 
                 SQLite.Net.SQLiteCommand oSqlCommand = _dbConnection.CreateCommand(sql);
-                List<ecg_configuration_group.EcgConfigurationGroup> settings = oSqlCommand.ExecuteQuery<ecg_configuration_group.EcgConfigurationGroup>();
+                List<ecg_configuration_group.EcgConfigurationGroup> configurationGroups = oSqlCommand.ExecuteQuery<ecg_configuration_group.EcgConfigurationGroup>();
 
-                if (settings != null && settings.Count == 1)
+                if (configurationGroups != null && configurationGroups.Count == 1)
                 {
-                    setting = settings[0];
+                    configurationGroup = configurationGroups[0];
                 }
             }
 
-            return setting;
+            return configurationGroup;
         }
 
         /// <summary>
@@ -1223,8 +1223,8 @@ namespace lantetra.lib.db_manager
                 ";
 
             SQLite.Net.SQLiteCommand oSqlCommand = _dbConnection.CreateCommand(sql);
-            List<ecg_memory_bank_location.EcgMemoryBankLocation> settings = oSqlCommand.ExecuteQuery<ecg_memory_bank_location.EcgMemoryBankLocation>();
-            if(settings.Count > 0) return settings[0]; else  return null;
+            List<ecg_memory_bank_location.EcgMemoryBankLocation> locations = oSqlCommand.ExecuteQuery<ecg_memory_bank_location.EcgMemoryBankLocation>();
+            if(locations.Count > 0) return locations[0]; else  return null;
         }
 
         /// <summary>
@@ -1420,8 +1420,8 @@ namespace lantetra.lib.db_manager
                             exeliqo_ecg_configuration_min_max_values.rel_devices_memory_bank_locations_id = " + pEcgMemoryBankLocationRelationId + @"
                         ";
             SQLite.Net.SQLiteCommand oSqlCommand = _dbConnection.CreateCommand(sql);
-            List<ecg_configuration_min_max_value.EcgConfigurationMinMaxValue> setting = oSqlCommand.ExecuteQuery<ecg_configuration_min_max_value.EcgConfigurationMinMaxValue>();
-            return setting;
+            List<ecg_configuration_min_max_value.EcgConfigurationMinMaxValue> minMaxValues = oSqlCommand.ExecuteQuery<ecg_configuration_min_max_value.EcgConfigurationMinMaxValue>();
+            return minMaxValues;
         }
 
 
@@ -1471,8 +1471,8 @@ namespace lantetra.lib.db_manager
                             exeliqo_setting_options.rel_devices_memory_bank_locations_id = " + pEcgMemoryBankLocationRelationId + @"
                         ";
             SQLite.Net.SQLiteCommand oSqlCommand = _dbConnection.CreateCommand(sql);
-            List<ecg_configuration_setting_option.EcgConfigurationSettingOption> settings = oSqlCommand.ExecuteQuery<ecg_configuration_setting_option.EcgConfigurationSettingOption>();
-            return settings;
+            List<ecg_configuration_setting_option.EcgConfigurationSettingOption> options = oSqlCommand.ExecuteQuery<ecg_configuration_setting_option.EcgConfigurationSettingOption>();
+            return options;
         }
 
         /// <summary>

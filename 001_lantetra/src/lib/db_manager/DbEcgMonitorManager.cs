@@ -61,7 +61,7 @@ namespace lantetra.lib.db_manager
             // An ECG id of 0 skips the query and returns an empty list, never null.
             if (pEcgId != 0)
             {
-                var insertQueryText = @"
+                var selectQueryText = @"
                             SELECT	
                                 velrobex_ecg_monitors.id as ID,
 	                            velrobex_ecg_monitors.name as Name,
@@ -100,7 +100,7 @@ namespace lantetra.lib.db_manager
 
                 // Parameters bind by position: user id first (join), then device id, then firmware
                 // version, matching the order of the placeholders.
-                var cmd = _dbConnection.CreateCommand(insertQueryText, pUserId, pEcgId, pFwVersionId);
+                var cmd = _dbConnection.CreateCommand(selectQueryText, pUserId, pEcgId, pFwVersionId);
                 // The user id binds inside the LEFT JOIN's ON clause, not the WHERE, so monitors
                 // with no settings row for this user are still returned and show as enabled via
                 // IFNULL.

@@ -96,8 +96,8 @@ namespace lantetra.lib.ecg_configuration_write_protocol
             short checksum = 0x00;
 
             // All settings count, together with GUID and timestamp.
-            int pSettingsSize = pSettings.Count;
-            for (int i = 0; i < pSettingsSize; i++)
+            int settingsCount = pSettings.Count;
+            for (int i = 0; i < settingsCount; i++)
             {
                 foreach (byte value in pSettings[i].Values)
                 {

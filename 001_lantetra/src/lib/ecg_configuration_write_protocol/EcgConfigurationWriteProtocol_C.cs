@@ -95,8 +95,8 @@ namespace lantetra.lib.ecg_configuration_write_protocol
             short checksum = 0x00;
 
             // Every setting's bytes count, whatever bank it is in.
-            int pSettingsSize = pSettings.Count;
-            for (int i = 0; i < pSettingsSize; i++)
+            int settingsCount = pSettings.Count;
+            for (int i = 0; i < settingsCount; i++)
             {
                 foreach (byte value in pSettings[i].Values)
                 {

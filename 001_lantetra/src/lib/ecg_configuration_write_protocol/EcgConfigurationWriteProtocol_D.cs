@@ -50,10 +50,10 @@ namespace lantetra.lib.ecg_configuration_write_protocol
             short checksum = 0x00;
 
             // --> MemoryBank3 parameter 25 to 53
-            int pSettingsSize = pSettings.Count;
+            int settingsCount = pSettings.Count;
             // Summing stops at the first setting not in bank 3, so bank 3 settings must come first
             // in the list.
-            for (int i = 0; i < pSettingsSize; i++)
+            for (int i = 0; i < settingsCount; i++)
             {
                 if (pSettings[i].MemBnkNum != 3)
                 {

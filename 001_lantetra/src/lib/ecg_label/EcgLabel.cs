@@ -514,37 +514,37 @@ namespace lantetra.lib.ecg_label
             string customerMaterialNumber = instance.MaterialNumber;
 
             // calculate size
-            byte[] rangeEncoder = new byte[NUM_PROTOCOL_SPEC_BYTES + customerMaterialNumber.Length + _payloadSizeInByte];
+            byte[] labelCode = new byte[NUM_PROTOCOL_SPEC_BYTES + customerMaterialNumber.Length + _payloadSizeInByte];
 
             try
             {
                 // write the order number to bytes 0 - 3
-                writeOrderNumber(ref rangeEncoder, orderNumber);
+                writeOrderNumber(ref labelCode, orderNumber);
 
                 // write the fixed compatibility pattern to the 2D code
-                writeCompatibilityPattern(ref rangeEncoder);
+                writeCompatibilityPattern(ref labelCode);
 
                 // write the firmware version bytes to the 2D code
-                writeFirmwareVersion(ref rangeEncoder, firmwareVersion);
+                writeFirmwareVersion(ref labelCode, firmwareVersion);
 
                 // write the code version byte to the 2D code
-                writeCodeVersion(ref rangeEncoder);
+                writeCodeVersion(ref labelCode);
 
                 // write the customer material number
-                writeCustomerMaterialNumber(ref rangeEncoder, customerMaterialNumber);
+                writeCustomerMaterialNumber(ref labelCode, customerMaterialNumber);
 
 
                 // write all settings to the ECG label code
-                writeSettings(ref rangeEncoder);
+                writeSettings(ref labelCode);
 
                 // write GUID bytes
-                writeGuid(ref rangeEncoder);
+                writeGuid(ref labelCode);
 
                 // write Timestamp bytes
-                writeTimestamp(ref rangeEncoder);
+                writeTimestamp(ref labelCode);
 
                 // write Checksum bytes
-                writeChecksum(ref rangeEncoder, _controller.getEndianness());
+                writeChecksum(ref labelCode, _controller.getEndianness());
             }
             catch (Exception)
             {
@@ -555,7 +555,7 @@ namespace lantetra.lib.ecg_label
             string encoded = string.Empty;
             // Each byte becomes two uppercase hex characters, the format decodeLabelCode reads
             // back.
-            foreach (byte value in rangeEncoder)
+            foreach (byte value in labelCode)
             {
                 encoded += string.Format("{0:X2}", value);
             }

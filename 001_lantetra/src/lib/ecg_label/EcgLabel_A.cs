@@ -76,14 +76,14 @@ namespace lantetra.lib.ecg_label
         {
             PdfPCell cell = new PdfPCell();
             EcgSetting outputCurrentSetting = _controller.getSetting(3, 0, 2);
-            int currentPercentage = -1;
+            int outputCurrent = -1;
             Byte[] currentValues = outputCurrentSetting.Values.ToArray();
             if (currentValues != null && 2 == currentValues.Length)
             {
                 // High byte first: {0x01, 0xF4} gives 500.
-                currentPercentage = currentValues[0] << 8 | currentValues[1];
+                outputCurrent = currentValues[0] << 8 | currentValues[1];
             }
-            String current = String.Concat("Iout = ", currentPercentage, " mA");
+            String current = String.Concat("Iout = ", outputCurrent, " mA");
 
             Paragraph currentParagraph = new Paragraph(4, current, _font);
             currentParagraph.SpacingBefore = 0;

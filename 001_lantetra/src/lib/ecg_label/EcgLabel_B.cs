@@ -80,14 +80,14 @@ namespace lantetra.lib.ecg_label
             EcgSetting outputCurrentSetting = null;
 
             outputCurrentSetting = _controller.getSetting(3, 0x15, 2);
-            int currentPercentage = -1;
+            int outputCurrent = -1;
             Byte[] currentValues = outputCurrentSetting.Values.ToArray();
             if (currentValues != null && 2 == currentValues.Length)
             {
                 // Low byte first, unlike the A, C and D labels.
-                currentPercentage = currentValues[1] << 8 | currentValues[0];
+                outputCurrent = currentValues[1] << 8 | currentValues[0];
             }
-            String current = String.Concat("Iout = ", currentPercentage, " mA");
+            String current = String.Concat("Iout = ", outputCurrent, " mA");
 
             Paragraph currentParagraph = new Paragraph(4, current, _font);
             currentParagraph.SpacingBefore = 0;

@@ -73,18 +73,18 @@ namespace lantetra.lib.ecg_label
             ITransformator transformator =
                 transformatorProducer.produceTransformator(outputCurrentSetting.MemBnkNum, outputCurrentSetting.DataOffset, outputCurrentSetting.DataLen, "");
 
-            int currentPercentage = -1;
+            int outputCurrent = -1;
             Byte[] currentValues = outputCurrentSetting.Values.ToArray();
             if (currentValues != null && 2 == currentValues.Length)
             {
-                currentPercentage = currentValues[0] << 8 | currentValues[1];
+                outputCurrent = currentValues[0] << 8 | currentValues[1];
             }
 
             // The raw value is passed through the transformator before display; -1 for a bad
             // length is transformed as well.
-            transformator.transform(ref currentPercentage);
+            transformator.transform(ref outputCurrent);
 
-            String current = String.Concat("Iout = ", currentPercentage, " mA");
+            String current = String.Concat("Iout = ", outputCurrent, " mA");
 
             Paragraph currentParagraph = new Paragraph(4, current, _font);
             currentParagraph.SpacingBefore = 0;

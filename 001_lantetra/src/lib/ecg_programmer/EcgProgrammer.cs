@@ -187,7 +187,7 @@ namespace lantetra.lib.ecg_programmer
             else if (ProgrammingMode.FACTORY == pProgrammingMode)
             {
                 int numRepeat = 0;
-                bool foundAtLeastOne = false;
+                bool resetDetected = false;
                 bool tryReadFirmware = true;
 
                 do
@@ -242,15 +242,15 @@ namespace lantetra.lib.ecg_programmer
                     {
                         // Success here means the bus reports no device for a moment within 1 s
                         // after the write, which is taken as the gear resetting.
-                        foundAtLeastOne = !_controller.ExeliqoInstance.isAnyDeviceConnected();
+                        resetDetected = !_controller.ExeliqoInstance.isAnyDeviceConnected();
                         Thread.Sleep(10);
                         timeout = resetWaiter.ElapsedMilliseconds > 1000;
                     }
-                    while (!timeout && !foundAtLeastOne);
+                    while (!timeout && !resetDetected);
                 }
-                while (numRepeat <= EcgProgrammer.NUM_MAX_REPEAT_FACTORY_PROGRAMMING && !foundAtLeastOne);
+                while (numRepeat <= EcgProgrammer.NUM_MAX_REPEAT_FACTORY_PROGRAMMING && !resetDetected);
 
-                if (!foundAtLeastOne)
+                if (!resetDetected)
                 {
                     throw new FactoryProgrammingException();
                 }

@@ -27,39 +27,39 @@ namespace lantetra.lib.factory
     public ITransformator produceTransformator(byte pMemoryBankNumber, byte pMemoryBankDataOffset, byte pMemoryBankDataLength, string pSuffix = "")
     {
       uint _ecgTypeId = _controller.getEcgTypeId();
-      string _producedObject = string.Empty;
+      string _ecgTypeLetter = string.Empty;
 
       switch (_ecgTypeId)
       {
         case 1:
-          _producedObject = "A";
+          _ecgTypeLetter = "A";
           break;
 
         case 2:
-          _producedObject = "B";
+          _ecgTypeLetter = "B";
           break;
 
         case 3:
-          _producedObject = "C";
+          _ecgTypeLetter = "C";
           break;
 
         case 4:
-          _producedObject = "D";
+          _ecgTypeLetter = "D";
           break;
 
         case 5:
-          _producedObject = "E";
+          _ecgTypeLetter = "E";
           break;
 
         case 6:
-          _producedObject = "F";
+          _ecgTypeLetter = "F";
           break;
 
         default:
           break;
       }
 
-      string _identifier = _producedObject + "_" + pMemoryBankNumber + "_" + pMemoryBankDataOffset + "_" + pMemoryBankDataLength;
+      string _identifier = _ecgTypeLetter + "_" + pMemoryBankNumber + "_" + pMemoryBankDataOffset + "_" + pMemoryBankDataLength;
 
       if (pSuffix != string.Empty)
       {

@@ -15,21 +15,19 @@ namespace lantetra.lib.interpolation
         if (pRangeX.Length == pRangeY.Length)
         {
           int _length = pRangeX.Length;
-          int _indexHigher = 0;
+          int _indexOfLowerX = 0;
           double _lowerX = double.NaN;
-          int _indexLower = 0;
+          int _indexOfHigherX = 0;
           double _higherX = double.NaN;
 
           for (int i = 0; i < _length; i++)
           {
-            // The point names are swapped: _indexHigher holds the greatest x at or below pX, and
-            // _indexLower holds the smallest x above it.
             if (pX >= pRangeX[i])
             {
               if (double.IsNaN(_lowerX) || pRangeX[i] > _lowerX)
               {
                 _lowerX = pRangeX[i];
-                _indexHigher = i;
+                _indexOfLowerX = i;
               }
               else
               {
@@ -41,7 +39,7 @@ namespace lantetra.lib.interpolation
               if (double.IsNaN(_higherX) || pRangeX[i] < _higherX)
               {
                 _higherX = pRangeX[i];
-                _indexLower = i;
+                _indexOfHigherX = i;
               }
               else
               {
@@ -53,11 +51,11 @@ namespace lantetra.lib.interpolation
           // Both indices start at 0 and are never NaN, so this check always passes. When pX lies
           // outside the range, the line goes through the edge point and index 0. If the two points
           // are the same, the division gives NaN or Infinity.
-          if (!(double.IsNaN(_indexLower) || double.IsNaN(_indexHigher)))
+          if (!(double.IsNaN(_indexOfHigherX) || double.IsNaN(_indexOfLowerX)))
           {
             // y = q*x + m
-            double _q = (pRangeY[_indexLower] - pRangeY[_indexHigher]) / (pRangeX[_indexLower] - pRangeX[_indexHigher]);
-            double _m = pRangeY[_indexLower] - _q * pRangeX[_indexLower];
+            double _q = (pRangeY[_indexOfHigherX] - pRangeY[_indexOfLowerX]) / (pRangeX[_indexOfHigherX] - pRangeX[_indexOfLowerX]);
+            double _m = pRangeY[_indexOfHigherX] - _q * pRangeX[_indexOfHigherX];
             _y = (_q * pX) + _m;
           }
         }

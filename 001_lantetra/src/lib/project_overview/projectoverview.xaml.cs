@@ -132,18 +132,18 @@ namespace lantetra.lib.project_overview
         /// </summary>
         private int buildSettingValue(EcgSetting pSetting)
         {
-            List<byte> pValues = new List<byte>(pSetting.Values);
+            List<byte> values = new List<byte>(pSetting.Values);
 
             if (pSetting.Endianness == Endianness.LITTLE_ENDIAN && pSetting.IsMultiByteValue == true)
             {
-                pValues.Reverse();
+                values.Reverse();
             }
 
             int value = 0;
 
-            for (int i = 0; i < pValues.Count; i++)
+            for (int i = 0; i < values.Count; i++)
             {
-                value |= pValues[i] << (8 * ((pValues.Count - 1) - i));
+                value |= values[i] << (8 * ((values.Count - 1) - i));
             }
 
             return (value);
@@ -332,11 +332,11 @@ namespace lantetra.lib.project_overview
             {
                 Image passwordEnabledIcon = new Image();
 
-                var uri = new BitmapImage();
-                uri.BeginInit();
-                uri.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", "locked.png"), UriKind.RelativeOrAbsolute);
-                uri.EndInit();
-                passwordEnabledIcon.Source = uri;
+                var lockedImage = new BitmapImage();
+                lockedImage.BeginInit();
+                lockedImage.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", "locked.png"), UriKind.RelativeOrAbsolute);
+                lockedImage.EndInit();
+                passwordEnabledIcon.Source = lockedImage;
                 passwordEnabledIcon.Height = 12.0;
                 passwordEnabledIcon.Width = 12.0;
 

@@ -354,7 +354,7 @@ namespace lantetra.uc.content
                 int remainingBefore = pAddresses.Count;
                 bool fieldRead = false;
 
-                EcgProject pProject = _controller.getEcgProject();
+                EcgProject project = _controller.getEcgProject();
                 
                 for (int n = 0; n < pAddresses.Count; n++)
                 {
@@ -425,7 +425,7 @@ namespace lantetra.uc.content
 
                         // An item is shown as matching only when GTIN bytes and firmware string
                         // both equal the current project; all others are Hidden and sort after it.
-                        if (pProject != null && pProject.Gtin != null && item.Gtin != null && item.Gtin.SequenceEqual(pProject.Gtin) && item.Firmware == pProject.FirmwareVersion)
+                        if (project != null && project.Gtin != null && item.Gtin != null && item.Gtin.SequenceEqual(project.Gtin) && item.Firmware == project.FirmwareVersion)
                         {
                             item.Visibility = Visibility.Visible;
                         }

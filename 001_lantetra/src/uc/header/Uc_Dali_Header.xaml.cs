@@ -49,7 +49,7 @@ namespace lantetra.uc.header
       {
         // Links start in column 2 and step by 2, leaving every odd column free, e.g. three links
         // go to columns 2, 4 and 6.
-        int _row = 2;
+        int _column = 2;
         foreach (ButtonLink _link in pButtonLinks)
         {
           if ((_link != null) && (_link.Button != null))
@@ -58,7 +58,7 @@ namespace lantetra.uc.header
             _link.Button.ColorBackground = new SolidColorBrush(Color.FromArgb(255, 0, 0,0));
 
             Grid.SetRow(_link.Button, 0);
-            Grid.SetColumn(_link.Button, _row);
+            Grid.SetColumn(_link.Button, _column);
             _link.Button.ColorCurrent = _link.Button.ColorActive;
             _link.Button.ButtonStateLocked = true;
             _link.Button.Tag = (int)_link.View;
@@ -66,7 +66,7 @@ namespace lantetra.uc.header
 
            // Every breadcrumb link here is disabled, so only the column-0 button navigates.
            _link.Button.Button_Exeliqo.IsEnabled = false;
-           _row = _row + 2;
+           _column = _column + 2;
           }
           else
           {

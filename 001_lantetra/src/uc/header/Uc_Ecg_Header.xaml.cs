@@ -55,7 +55,7 @@ namespace lantetra.uc.header
       // Same layout as the DALI header: links from column 2 in steps of 2.
       if (pButtonLinks != null)
       {
-        int _row = 2;
+        int _column = 2;
         foreach (ButtonLink _link in pButtonLinks)
         {
           if ((_link != null) && (_link.Button != null))
@@ -64,7 +64,7 @@ namespace lantetra.uc.header
             _link.Button.ColorBackground = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
 
             Grid.SetRow(_link.Button, 0);
-            Grid.SetColumn(_link.Button, _row);
+            Grid.SetColumn(_link.Button, _column);
             _link.Button.ColorCurrent = _link.Button.ColorActive;
             _link.Button.ButtonStateLocked = true;
             // The view is stored in Tag as an int so the click handler can cast it back to View.
@@ -79,7 +79,7 @@ namespace lantetra.uc.header
             {
               _link.Button.Button_Exeliqo.IsEnabled = false;
             }
-            _row = _row + 2;
+            _column = _column + 2;
           }
           else
           {

@@ -472,7 +472,7 @@ namespace lantetra.views.sub_cfg_views
         /// The curve never holds more than this many points, counting the two end points.
         /// </summary>
         protected int _numMaxPoints = 11;
-        protected bool _graphIsInactive = false;
+        protected bool _graphIsActive = false;
         private bool _updateGraph = false;
 
         private string _xTitleShort = string.Empty;
@@ -665,10 +665,10 @@ namespace lantetra.views.sub_cfg_views
         /// <summary>
         /// Wird der Graph gezeichnet oder nicht. Für inaktiv geschaltete Graphen wird z. B. die Benutzereingabe außer Kraft gesetzt.
         /// </summary>
-        public bool GraphIsActive { get { return _graphIsInactive; }
+        public bool GraphIsActive { get { return _graphIsActive; }
             set
             {
-                _graphIsInactive = value;
+                _graphIsActive = value;
             }
         }
 

@@ -236,32 +236,32 @@ namespace lantetra.uc.content.dali
 				this._controller.sendBytes(send1);
 				// Telegram 193 was sent to the special address, so the target address is only put
 				// in for the second telegram.
-				send1[3] = (byte)this.SendeTelegramm[3];
+				send1[3] = this.SendeTelegramm[3];
 				send1[4] = 226;
 				this._controller.log(this.AdressByteText + " Activate");
 				this._controller.sendBytes(send1);
 				break;
 			case 1:
-				double num1;
+				double kelvin;
 				// Values below 16 K are rejected because 1e6/15 ≈ 66667 gives a high byte of 260,
 				// and Convert.ToByte would throw. Unparsable text sends nothing.
-				if (!double.TryParse(this.DT8ColourTextBox.Text, out num1) || num1 < 16.0)
+				if (!double.TryParse(this.DT8ColourTextBox.Text, out kelvin) || kelvin < 16.0)
 					break;
 				// Kelvin is converted to mirek (1e6/K). For example, 4000 K gives 250, so DTR1 = 0
 				// and DTR0 = 250. 2700 K gives 370, so DTR1 = 1 and DTR0 = 114.
-				double num2 = Math.Round(1000000.0 / num1);
-				byte num3 = Convert.ToByte(Math.Floor(num2 / 256.0));
+				double mirek = Math.Round(1000000.0 / kelvin);
+				byte mirekHigh = Convert.ToByte(Math.Floor(mirek / 256.0));
 				// The remainder is always 0...255, so this conversion cannot overflow.
-				byte num4 = Convert.ToByte(num2 = num2 % 256.0);
+				byte mirekLow = Convert.ToByte(mirek % 256.0);
 				// The high byte goes to DTR1 (195) and the low byte to DTR0 (163). Both must be
 				// loaded before the set command (231) reads them.
-				byte[] send2 = { 42, 0, 0, 195, num3, 0, (byte) 0};
+				byte[] send2 = { 42, 0, 0, 195, mirekHigh, 0, (byte) 0};
 				this._controller.log(Convert.ToString(this.ZeitStempel));
-				this._controller.log("DTR1 " + Convert.ToString(num3));
+				this._controller.log("DTR1 " + Convert.ToString(mirekHigh));
 				this._controller.sendBytes(send2);
 				send2[3] = 163;
-				send2[4] = num4;
-				this._controller.log("DTR0 " + Convert.ToString(num4));
+				send2[4] = mirekLow;
+				this._controller.log("DTR0 " + Convert.ToString(mirekLow));
 				this._controller.sendBytes(send2);
 				send2[3] = 193;
 				send2[4] = 8;
@@ -269,7 +269,7 @@ namespace lantetra.uc.content.dali
 				this._controller.sendBytes(send2);
 				// Set temp. Colour Tc only stores the value. The colour changes only when Activate
 				// (226) is sent, which this case does not do.
-				send2[3] = (byte)this.SendeTelegramm[3];
+				send2[3] = this.SendeTelegramm[3];
 				send2[4] = 231;
 				this._controller.log(this.AdressByteText + " Set temp. Colour Tc");
 				this._controller.sendBytes(send2);
@@ -281,7 +281,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log(Convert.ToString(this.ZeitStempel));
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send3);
-				send3[3] = (byte)this.SendeTelegramm[3];
+				send3[3] = this.SendeTelegramm[3];
 				send3[4] = 232;
 				this._controller.log(this.AdressByteText + " Tc Step Cooler");
 				this._controller.sendBytes(send3);
@@ -293,7 +293,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log(Convert.ToString(this.ZeitStempel));
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send4);
-				send4[3] = (byte)this.SendeTelegramm[3];
+				send4[3] = this.SendeTelegramm[3];
 				send4[4] = 233;
 				this._controller.log(this.AdressByteText + " Tc Step Warmer");
 				this._controller.sendBytes(send4);
@@ -305,7 +305,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log(Convert.ToString(this.ZeitStempel));
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send5);
-				send5[3] = (byte)this.SendeTelegramm[3];
+				send5[3] = this.SendeTelegramm[3];
 				send5[4] = 238;
 				this._controller.log(this.AdressByteText + " Copy Report to Temp.");
 				this._controller.sendBytes(send5);
@@ -320,7 +320,7 @@ namespace lantetra.uc.content.dali
 				// Byte 2 is set to 1 only for the two store commands (cases 5 and 6). Every other
 				// telegram leaves it at 0.
 				send6[2] = 1;
-				send6[3] = (byte)this.SendeTelegramm[3];
+				send6[3] = this.SendeTelegramm[3];
 				send6[4] = 242;
 				this._controller.log(this.AdressByteText + " Store Colour Temp. Limit");
 				this._controller.sendBytes(send6);
@@ -333,7 +333,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send7);
 				send7[2] = 1;
-				send7[3] = (byte)this.SendeTelegramm[3];
+				send7[3] = this.SendeTelegramm[3];
 				send7[4] = 243;
 				this._controller.log(this.AdressByteText + " Store Gear Feat./Status");
 				this._controller.sendBytes(send7);
@@ -345,7 +345,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log(Convert.ToString(this.ZeitStempel));
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send8);
-				send8[3] = (byte)this.SendeTelegramm[3];
+				send8[3] = this.SendeTelegramm[3];
 				send8[4] = 247;
 				this._controller.log(this.AdressByteText + " Query Gear Feat./Status");
 				// For queries, the return value of sendBytes is kept. A null result or a different
@@ -366,7 +366,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log(Convert.ToString(this.ZeitStempel));
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send9);
-				send9[3] = (byte)this.SendeTelegramm[3];
+				send9[3] = this.SendeTelegramm[3];
 				send9[4] = 248;
 				this._controller.log(this.AdressByteText + " Query Colour Status");
 				this.answer = this._controller.sendBytes(send9);
@@ -383,7 +383,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log(Convert.ToString(this.ZeitStempel));
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send10);
-				send10[3] = (byte)this.SendeTelegramm[3];
+				send10[3] = this.SendeTelegramm[3];
 				send10[4] = 249;
 				this._controller.log(this.AdressByteText + " Query Colour Type Feat.");
 				this.answer = this._controller.sendBytes(send10);
@@ -400,7 +400,7 @@ namespace lantetra.uc.content.dali
 				this._controller.log(Convert.ToString(this.ZeitStempel));
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send11);
-				send11[3] = (byte)this.SendeTelegramm[3];
+				send11[3] = this.SendeTelegramm[3];
 				send11[4] = 250;
 				this._controller.log(this.AdressByteText + " Query Colour Value");
 				this.answer = this._controller.sendBytes(send11);
@@ -458,27 +458,27 @@ namespace lantetra.uc.content.dali
 					this.SendeTelegramm[3] = (byte)(((int)(byte)this.DT8GroupComboBox.SelectedIndex + 64) * 2 + 1);
 					this.AdressByteText = Convert.ToString("G" + this.DT8GroupComboBox.SelectedIndex);
 				}
-				double num1;
+				double kelvin;
 				// Same 16 K lower bound as the command path. On bad input it returns before
 				// anything is sent or logged.
-				if (!double.TryParse(this.DT8ColourTextBox.Text, out num1) || num1 < 16.0)
+				if (!double.TryParse(this.DT8ColourTextBox.Text, out kelvin) || kelvin < 16.0)
 					return;
-				double num2 = Math.Round(1000000.0 / num1);
-				byte num3 = Convert.ToByte(Math.Floor(num2 / 256.0));
-				byte num4 = Convert.ToByte(num2 = num2 % 256.0);
-				byte[] send = new byte[7] { 42, 0, 0, 195, num3, 0, 0 };
+				double mirek = Math.Round(1000000.0 / kelvin);
+				byte mirekHigh = Convert.ToByte(Math.Floor(mirek / 256.0));
+				byte mirekLow = Convert.ToByte(mirek % 256.0);
+				byte[] send = new byte[7] { 42, 0, 0, 195, mirekHigh, 0, 0 };
 				this._controller.log(Convert.ToString(this.ZeitStempel));
-				this._controller.log("DTR1 " + Convert.ToString(num3));
+				this._controller.log("DTR1 " + Convert.ToString(mirekHigh));
 				this._controller.sendBytes(send);
 				send[3] = 163;
-				send[4] = num4;
-				this._controller.log("DTR0 " + Convert.ToString(num4));
+				send[4] = mirekLow;
+				this._controller.log("DTR0 " + Convert.ToString(mirekLow));
 				this._controller.sendBytes(send);
 				send[3] = 193;
 				send[4] = 8;
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send);
-				send[3] = (byte)this.SendeTelegramm[3];
+				send[3] = this.SendeTelegramm[3];
 				send[4] = 231;
 				this._controller.log(this.AdressByteText + " Set temp. Colour Tc");
 				this._controller.sendBytes(send);
@@ -488,7 +488,7 @@ namespace lantetra.uc.content.dali
 				send[4] = 8;
 				this._controller.log("Enable Device Type 8");
 				this._controller.sendBytes(send);
-				send[3] = (byte)this.SendeTelegramm[3];
+				send[3] = this.SendeTelegramm[3];
 				send[4] = 226;
 				this._controller.log(this.AdressByteText + " Activate");
 				this._controller.sendBytes(send);
