@@ -77,7 +77,7 @@ namespace lantetra
             double dpi = source.CompositionTarget.TransformToDevice.M11;
 
             // Setup font size
-            this.FontSize = prop.FontSize * 1.0d;
+            this.FontSize = prop.FontSize;
 
             // setup title
             this.Title = getWindowTitle();

@@ -245,7 +245,7 @@ namespace lantetra.lib.controller
                                     // 300. Little-endian devices have the list reversed first so
                                     // the same loop works. Four bytes with a top bit set come out
                                     // negative, since val is an int.
-                                    val = (int)(val | (lui8Data[i] << 8 * (uiMemoryBankDataLenght - i - 1)));
+                                    val = val | (lui8Data[i] << 8 * (uiMemoryBankDataLenght - i - 1));
                                 }
                                 spm.setValue(val);
                             }
@@ -778,7 +778,6 @@ namespace lantetra.lib.controller
         {
             if (!_logMonitors)
             {
-                DateTime now = DateTime.Now;
                 string filename = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
                 // The file name has second resolution, so two starts within the same second append
                 // to the same file. The header is written before _logMonitors is set, so the
@@ -925,7 +924,7 @@ namespace lantetra.lib.controller
 
         public uint getFwVersionId()
         {
-            return ((uint)(((_ecgProject.Firmware != null) ? _ecgProject.Firmware.ID : 0)));
+            return (_ecgProject.Firmware != null) ? _ecgProject.Firmware.ID : 0;
         }
 
         public string getEcgNameByGtin(byte[] pGtin)

@@ -1226,7 +1226,7 @@ namespace lantetra.lib.db_manager
             }
 
             // result
-            return (uint)(((uint)theKey.H << 16) | ((uint)theKey.M << 8) | theKey.L);
+            return ((uint)theKey.H << 16) | ((uint)theKey.M << 8) | theKey.L;
         }
         #endregion //getMemoryBankUnlockKey
 

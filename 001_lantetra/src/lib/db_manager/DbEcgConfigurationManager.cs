@@ -193,7 +193,7 @@ namespace lantetra.lib.db_manager
 
             UInt32 value = oSqlCommand.ExecuteScalar<UInt32>();
 
-            return this.getEcgSettingById((UInt32)value);
+            return this.getEcgSettingById(value);
         }
 
         /// <summary>

@@ -131,13 +131,13 @@ namespace lantetra.lib.ecg_configuration_write_protocol
                                     pAddress,
                                     (byte)(checksum >> 8 & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
             writeByteRepeatedly((byte)(_memoryBankOffsetChecksum + 1),
                                     pAddress,
                                     (byte)(checksum & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
 
             // comit

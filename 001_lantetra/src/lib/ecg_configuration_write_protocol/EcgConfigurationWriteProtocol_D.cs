@@ -99,14 +99,14 @@ namespace lantetra.lib.ecg_configuration_write_protocol
                                     pAddress,
                                     (byte)(checksum >> 8 & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
 
             writeByteRepeatedly((byte)(_memoryBankOffsetChecksum + 1),
                                     pAddress,
                                     (byte)(checksum & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
 
             // comit
@@ -146,14 +146,14 @@ namespace lantetra.lib.ecg_configuration_write_protocol
                                     pAddress,
                                     (byte)(checksum >> 8 & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
 
             writeByteRepeatedly(0x37,
                                     pAddress,
                                     (byte)(checksum & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
 
             // comit

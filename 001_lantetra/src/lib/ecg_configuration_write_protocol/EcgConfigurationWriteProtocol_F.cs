@@ -129,14 +129,14 @@ namespace lantetra.lib.ecg_configuration_write_protocol
                                     pAddress,
                                     (byte)(crc16 & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
 
                 writeByteRepeatedly((byte)(_memoryBankOffsetChecksum + 1),
                                     pAddress,
                                     (byte)((crc16 >> 8) & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
             }
             else // endianness == MOTOROLA
@@ -145,14 +145,14 @@ namespace lantetra.lib.ecg_configuration_write_protocol
                                     pAddress,
                                     (byte)((crc16 >> 8) & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
 
                 writeByteRepeatedly((byte)(_memoryBankOffsetChecksum + 1),
                                     pAddress,
                                     (byte)(crc16 & 0xff),
                                     pDaliEdition,
-                                    5,
+                                    NUM_WRITE_REPEATS,
                                     pProgrammingMode);
             }
 

@@ -189,7 +189,7 @@ namespace lantetra.lib.ecg_label
             {
                 // The CMN starts right after the 9 protocol bytes; its length must match byte 8 or
                 // all later offsets shift.
-                pEnc[i + 9] = customerMaterialNumberBytes[i];
+                pEnc[i + NUM_PROTOCOL_SPEC_BYTES] = customerMaterialNumberBytes[i];
             }
         }
 

@@ -63,12 +63,12 @@ namespace lantetra.lib.ecg_label
         protected override void writeGuid(ref byte[] pEnc)
         {
             Byte[] enc = generateGuid();
-            writeValues(ref pEnc, 9 + pEnc[8] + _payloadSizeInByte - UUID_OFFSET_FROM_PAYLOAD_END, enc);
+            writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8] + _payloadSizeInByte - UUID_OFFSET_FROM_PAYLOAD_END, enc);
         }
 
         protected override void writeTimestamp(ref byte[] pEnc)
         {
-            writeValues(ref pEnc, 9 + pEnc[8] + _payloadSizeInByte - TIMESTAMP_OFFSET_FROM_PAYLOAD_END, Timestamp);
+            writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8] + _payloadSizeInByte - TIMESTAMP_OFFSET_FROM_PAYLOAD_END, Timestamp);
         }
 
         /// <returns>PdfPCell to be added to a a PdfPTable </returns>

@@ -65,12 +65,12 @@ namespace lantetra.lib.ecg_label
         protected override void writeGuid(ref byte[] pEnc)
         {
             Byte[] enc = generateGuid();
-            writeValues(ref pEnc, 9 + pEnc[8], enc);
+            writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8], enc);
         }
 
         protected override void writeTimestamp(ref byte[] pEnc)
         {
-            writeValues(ref pEnc, 9 + pEnc[8] + 4, Timestamp);
+            writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8] + 4, Timestamp);
         }
 
         /// <returns>PdfPCell to be added to a PdfPTable </returns>

@@ -32,12 +32,12 @@ namespace lantetra.lib.ecg_label
             Byte[] enc = generateGuid();
             // The options guid starts after the last byte of the
             // memBNK3 body and memBNK3 CRC byte array
-            writeValues(ref pEnc, 9 + pEnc[8] + _payloadSizeInByte_memoryBank_3 - UUID_OFFSET_FROM_PAYLOAD_END, enc);
+            writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8] + _payloadSizeInByte_memoryBank_3 - UUID_OFFSET_FROM_PAYLOAD_END, enc);
         }
 
         protected override void writeTimestamp(ref byte[] pEnc)
         {
-            writeValues(ref pEnc, 9 + pEnc[8] + _payloadSizeInByte_memoryBank_3 - TIMESTAMP_OFFSET_FROM_PAYLOAD_END, Timestamp);
+            writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8] + _payloadSizeInByte_memoryBank_3 - TIMESTAMP_OFFSET_FROM_PAYLOAD_END, Timestamp);
         }
 
         protected override void writeChecksum(ref byte[] pEnc, Endianness pEndianness)
@@ -82,7 +82,7 @@ namespace lantetra.lib.ecg_label
                     }
                     // 9 + pEnc[8] skips the header and the variable-length field whose size is
                     // held in byte 8.
-                    writeValues(ref pEnc, 9 + pEnc[8] + newOffset, iter.Values.ToArray());
+                    writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8] + newOffset, iter.Values.ToArray());
                 }
             }
         }
@@ -108,7 +108,7 @@ namespace lantetra.lib.ecg_label
                 }
 
                 // The customer number offset is passed in rather than read from the byte array.
-                List<Byte> values = new List<byte>(this.getSettingValuesFromLabelCode(pDataBytes, 9 + pCustomerNumberOffset + newOffset, settingNew.DataLen));
+                List<Byte> values = new List<byte>(this.getSettingValuesFromLabelCode(pDataBytes, NUM_PROTOCOL_SPEC_BYTES + pCustomerNumberOffset + newOffset, settingNew.DataLen));
                 // Endianness is taken from each setting here, unlike the programmer, which takes
                 // it as a parameter.
                 if (Endianness.LITTLE_ENDIAN == settingNew.Endianness && settingNew.IsMultiByteValue)

@@ -48,7 +48,7 @@ namespace lantetra.lib.ecg_label
         protected override void writeGuid(ref byte[] pEnc)
         {
             Byte[] enc = generateGuid();
-            writeValues(ref pEnc, 9 + pEnc[8] + _projectCodeOffset, enc);
+            writeValues(ref pEnc, NUM_PROTOCOL_SPEC_BYTES + pEnc[8] + _projectCodeOffset, enc);
         }
 
         protected override void writeTimestamp(ref byte[] pEnc)

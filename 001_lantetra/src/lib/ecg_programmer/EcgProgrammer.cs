@@ -325,7 +325,7 @@ namespace lantetra.lib.ecg_programmer
                     currentSetting.Values = values;
 
                     // Ausgelesenes Setting zurück in die Liste holen
-                    _controller.setSetting((EcgSetting)currentSetting);
+                    _controller.setSetting(currentSetting);
 
                     _controller.raiseNoIdleEvent();
                 }

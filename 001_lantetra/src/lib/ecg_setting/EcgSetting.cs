@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using lantetra.lib.enums;
+using lantetra.lib.def;
 
 namespace lantetra.lib.ecg_setting
 {
@@ -22,7 +23,7 @@ namespace lantetra.lib.ecg_setting
         public bool isDummySetting()
         {
             // Bank number 0xFF marks a placeholder setting rather than a real memory location.
-            return _memoryBankNumber == 0xFF;
+            return _memoryBankNumber == GuiDef.DUMMY_SETTING_MEMORY_BANK_NUMBER;
         }
 
         public EcgSetting( byte pMemoryBankNumber, byte pMemoryBankDataOffset, byte pMemoryBankDataLength )

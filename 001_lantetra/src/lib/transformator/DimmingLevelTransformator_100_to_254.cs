@@ -12,12 +12,12 @@ namespace lantetra.lib.transformator
     {
         public void transform(ref double pValue)
         {
-                pValue = Math.Round((double)pValue * 100 / 254);
+                pValue = Math.Round(pValue * 100 / 254);
         }
 
         public void backTransform(ref double pValue)
         {
-                pValue = Math.Round((double)pValue * 254 / 100);
+                pValue = Math.Round(pValue * 254 / 100);
 
             //Secure against Overflow
             if (pValue < 0)

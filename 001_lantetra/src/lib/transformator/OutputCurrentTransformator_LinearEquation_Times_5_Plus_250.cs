@@ -16,7 +16,7 @@ namespace lantetra.lib.transformator
 
         public void backTransform(ref double pValue)
         {
-            pValue = Math.Round((double)(pValue - 250) / 5);
+            pValue = Math.Round((pValue - 250) / 5);
         }
 
         /// <summary>

@@ -12,12 +12,12 @@ namespace lantetra.lib.transformator
         /// <param name="pValue"></param>
         public void transform(ref double pValue)
         {
-            pValue = Math.Round((double)pValue * (double)1000 / Math.Pow((double)2, (double)15));
+            pValue = Math.Round(pValue * (double)1000 / Math.Pow((double)2, (double)15));
         }
 
         public void backTransform(ref double pValue)
         {
-            pValue = Math.Round((double)pValue * Math.Pow((double)2, (double)15) / (double)1000);
+            pValue = Math.Round(pValue * Math.Pow((double)2, (double)15) / (double)1000);
         }
 
         /// <summary>

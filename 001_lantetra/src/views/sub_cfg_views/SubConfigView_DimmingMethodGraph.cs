@@ -81,7 +81,7 @@ namespace lantetra.views.sub_cfg_views
          */
         private void updateModel()
         {
-            MyOxyPlot.Model = (PlotModel)_model;
+            MyOxyPlot.Model = _model;
         }
 
         /**
@@ -110,7 +110,7 @@ namespace lantetra.views.sub_cfg_views
             }
             else { }
 
-            MyOxyPlot.Model = (PlotModel)_model;
+            MyOxyPlot.Model = _model;
 
             refresh();
 
