@@ -302,6 +302,17 @@ namespace lantetra.views.sub_cfg_views
         /// <param name="pNumPoint">Nummer des Punktes, der auch die Row-Position des Textfeldpaars im Grid ist</param>
         /// <param name="pX">X-Wert</param>
         /// <param name="pY">Y-Wert</param>
+        /// <summary>
+        /// The value the table shows for a point coordinate: the value the stored byte will hold,
+        /// rounded to one decimal as addPointToTable rounds it.
+        /// </summary>
+        private static double shownValue(ITransformator pTransformator, double pValue)
+        {
+            pTransformator.backTransform(ref pValue);
+            pTransformator.transform(ref pValue);
+            return Math.Round(pValue, 1);
+        }
+
         private void addPointToTable(int pNumPoint, double pX, double pY)
         {
             if (_model != null)
@@ -423,13 +434,7 @@ namespace lantetra.views.sub_cfg_views
                 double valX = _tmpX;
                 // Finds the point whose shown X, transformed and rounded as in the table, equals the
                 // old text.
-                DataPoint point = _model.Points.Find((el) =>
-                {
-                    double x = el.X;
-                    _transformatorX.backTransform(ref x);
-                    _transformatorX.transform(ref x);
-                    return Math.Round(x, 1) == valX;
-                });
+                DataPoint point = _model.Points.Find((el) => shownValue(_transformatorX, el.X) == valX);
                 double screenX = _model.getAxisX().Transform(point.X);
                 double screenY = _model.getAxisY().Transform(point.Y);
                 mea.Position = new ScreenPoint(screenX, screenY);
@@ -473,15 +478,11 @@ namespace lantetra.views.sub_cfg_views
                     }
 
                     mea.Position = new ScreenPoint(screenX, screenY);
-                    // Simulated drag to the new X at the old Y, then release, which ends the
-                    // selection.
+                    // Simulated drag to the new X at the old Y.
                     OxyPlot_LineSeries_MouseMove(null, mea);
-                    OxyPlot_LineSeries_MouseUp(null, null);                    
                 }
-                else
-                {
-                    OxyPlot_LineSeries_MouseUp(null, null);
-                }
+                // The release ends the selection, also when the new text does not parse.
+                OxyPlot_LineSeries_MouseUp(null, null);                    
             }
         }
 
@@ -563,16 +564,7 @@ namespace lantetra.views.sub_cfg_views
                     double valX = _tmpX;
 
                     //Selektiert den Punkt der bearbeitet werden soll
-                    DataPoint point = _model.Points.Find((el) =>
-                    {
-                        double x = el.X;
-                        double y = el.Y;
-                        _transformatorX.backTransform(ref x);
-                        _transformatorX.transform(ref x);
-                        _transformatorY.backTransform(ref y);
-                        _transformatorY.transform(ref y);
-                        return (Math.Round(x, 1) == valX) && (Math.Round(y, 1) == _tmpY);
-                    });
+                    DataPoint point = _model.Points.Find((el) => (shownValue(_transformatorX, el.X) == valX) && (shownValue(_transformatorY, el.Y) == _tmpY));
                     double screenX = _model.getAxisX().Transform(point.X);
                     double screenY = _model.getAxisY().Transform(point.Y);
                     dpsea.Position = new ScreenPoint(screenX, screenY);
@@ -586,12 +578,8 @@ namespace lantetra.views.sub_cfg_views
                         
                         dpsea.Position = new ScreenPoint(screenX, screenY);
                         OxyPlot_LineSeries_MouseMove(null, dpsea);
-                        OxyPlot_LineSeries_MouseUp(null, null);
                     }
-                    else
-                    {
-                        OxyPlot_LineSeries_MouseUp(null, null);
-                    }
+                    OxyPlot_LineSeries_MouseUp(null, null);
                 }
 
                 //nach den Änderungen selektierten Punkt wieder zurücksetzen
