@@ -70,5 +70,14 @@ namespace Lantetra.Tests
             Assert.Equal(before, project.getSettings().Select(s => Convert.ToHexString(s.Values.ToArray())));
             Assert.Equal(before, loaded.getSettings().Select(s => Convert.ToHexString(s.Values.ToArray())));
         }
+
+        [Fact]
+        public void projectNameIsCutAndSubstringGivesTheRangeFromAnyStart()
+        {
+            Assert.Equal(100, new EcgProject { Name = new string('n', 120) }.Name.Length);
+            Assert.Equal("ab", _velrobex.lib.utilities.Utilities.substring("ab", 0, 25));
+            Assert.Equal("def", _velrobex.lib.utilities.Utilities.substring("abcdef", 3, 3));
+            Assert.Equal("cdef", _velrobex.lib.utilities.Utilities.substring("abcdef", 2, 4));
+        }
     }
 }

@@ -220,10 +220,10 @@ namespace lantetra.lib.controller
                             if (observerMonitor != null)
                             {
                                 // The observed monitor is matched on bank, length and offset
-                                // together. If no monitor in the list matches, Find returns null
-                                // and the next line throws.
+                                // together. If no monitor in the list matches, the observed value
+                                // stays as it was.
                                 StackPanelMonitor observedSpm = _monitors.Find(x => (x.MemoryBankNumber == observerMonitor.MemoryBankNumberToObserve) && (x.MemoryBankDataLength == observerMonitor.MemoryBankDataLengthToObserve) && (x.MemoryBankDataOffset == observerMonitor.MemoryBankDataOffsetToObserve));
-                                observerMonitor.ObservedValue = observedSpm.getValue();
+                                if (observedSpm != null) observerMonitor.ObservedValue = observedSpm.getValue();
                             }
 
                             //read from memory
@@ -1255,7 +1255,8 @@ namespace lantetra.lib.controller
                     {
                         if (!(getEcgProject().SavedOnce))
                         {
-                            saveProjectDialog();
+                            // The save dialog, like the message box, is shown on the UI thread.
+                            Application.Current.Dispatcher.Invoke(new Action(saveProjectDialog));
                         }
                         else
                         {

@@ -67,8 +67,8 @@ namespace lantetra.uc.content {
                 if (myIndex > -1) {
                     myScanDeviceResultListBoxItemList[myIndex] = pItem;
                     this._itemsSource = myScanDeviceResultListBoxItemList;
-                    this.ListBox_ScanDeviceResult.ItemsSource = myScanDeviceResultListBoxItemList;
                 }
+                this.ListBox_ScanDeviceResult.ItemsSource = myScanDeviceResultListBoxItemList;
             }
         }
 

@@ -119,15 +119,15 @@ namespace _velrobex.lib.utilities
         }
 
         /// <summary>
-        /// Returns the whole input unchanged unless the start index is below the length and the
-        /// requested range ends before the last character. For example ("abcdef", 1, 3) gives
-        /// "bcd", while ("abcdef", 3, 3) returns "abcdef".
+        /// Returns the requested range, or the whole input unchanged when the input ends before the
+        /// range does. For example ("abcdef", 1, 3) gives "bcd", ("abcdef", 3, 3) gives "def" and
+        /// ("ab", 0, 25) gives "ab".
         /// </summary>
         public static string substring(string pStr, int pStartIndex, int pLength)
         {
             string result = pStr;
 
-            if ((pStartIndex < pLength) && ((pStr.Length) > (pStartIndex + pLength)))
+            if ((pStr.Length) >= (pStartIndex + pLength))
             {
                 result = pStr.Substring(pStartIndex, pLength);
             }
